@@ -179,7 +179,7 @@ public class HotSpotContainer : Container {
 
 	void AnimateHideGhost(Vector2 position){
 		// ReachedHotSpot goes to every hotspot; only the one whose GhostSpot matches reacts.
-		if(position != ghostSpot.position){ // comparison with different ends of the unity spectrum, v3 has accuracy while the v2 ignores z
+		if(position != (Vector2)ghostSpot.position){ // comparison with different ends of the unity spectrum, v3 has accuracy while the v2 ignores z
 			return;
 		}
 		

@@ -53,7 +53,7 @@ public abstract class InteractiveObjectContainer : Container {
 
 	protected void Sit(Vector2 position){
 		// Every arrival message reaches all objects; only the one whose final spot matches sits.
-		if(GetFinalInteractSpot().position != position){ // comparison with different ends of the unity spectrum, v3 has accuracy while the v2 ignores z
+		if((Vector2)GetFinalInteractSpot().position != position){ // comparison with different ends of the unity spectrum, v3 has accuracy while the v2 ignores z
 			return;
 		}
 		Sit();

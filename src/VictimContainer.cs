@@ -1342,7 +1342,7 @@ public class VictimContainer : Container {
                         forceLoadAnims.Add("SittingIdleProfileLeft");
                         forceLoadAnims.Add(GetWalkingAwayAnimName());
                         forceLoadAnims.Add(GetWalkingTowardsAnimName());
-                    } else if (lure.interaction == LureContainer.Interaction.SIMPLE) {
+                    } else if (lure.interaction == LureContainer.Interaction.SIMPLE_LURE) {
                         forceLoadAnims.Add("LightSwitch");
                     } else if (lure.interaction == LureContainer.Interaction.LOW) {
                         forceLoadAnims.Add("LightSwitchLow");
@@ -2089,9 +2089,9 @@ public class VictimContainer : Container {
         InactivateLight(inactivateLight);
         StopMoving();
         if (lowInteraction) {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitchLow", StartAnimationCoroutine, lightSwitchLowAnimator));
+            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitchLow", StartAnimationCoroutine, lightSwitchLowAnimator, -1));
         } else {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitch", StartAnimationCoroutine, lightSwitchAnimator));
+            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitch", StartAnimationCoroutine, lightSwitchAnimator, -1));
         }
         ShiftLightDepth(true);
     }
@@ -2125,7 +2125,7 @@ public class VictimContainer : Container {
         Vector3 rockOffset = myTransform.position;
         rockOffset.y += rockingHorseOffset;
         myTransform.position = rockOffset;
-        StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("RockingHorse", StartAnimationCoroutine, rockingHorseAnimator));
+        StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("RockingHorse", StartAnimationCoroutine, rockingHorseAnimator, -1));
         return true;
     }
 
@@ -2816,7 +2816,7 @@ public class VictimContainer : Container {
                 InjectAnimationToLoadAsync(loadAnims);
             } else if (lure.interaction == LureContainer.Interaction.LOW) {
                 InjectAnimationToLoadAsync("LightSwitchLow");
-            } else if (lure.interaction == LureContainer.Interaction.SIMPLE) {
+            } else if (lure.interaction == LureContainer.Interaction.SIMPLE_LURE) {
                 InjectAnimationToLoadAsync("LightSwitch");
             } else if (lure.interaction == LureContainer.Interaction.SIT) {
                 if (!RoomsHandler.isLowMemoryDevice) {

@@ -18,7 +18,7 @@ public class FadeQuadContainer : Container
     void OnEnable()
     {
         myTransform = GetComponent<Transform>();
-        fadeToBlack = new LerpMaterialColor(myTransform, false, black, clear);
+        fadeToBlack = new LerpMaterialColor(myTransform, false, black, clear, null);
         hideQuad = new DisableRenderers(myTransform);
         showQuad = new EnableRenderers();
 
