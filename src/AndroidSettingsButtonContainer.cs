@@ -94,7 +94,7 @@ public class AndroidSettingsButtonContainer : ButtonContainer
 		while( currentLerpValue > 0.0f )
 		{
 			float elapsedTime = Time.time - startTime;
-			currentLerpValue = (float)Cubic.EaseOut(elapsedTime, 1d, 0d, moveTime);
+			currentLerpValue = (float)Cubic.EaseOut(elapsedTime, 1d, -1d, moveTime);
 
 			rend.sharedMaterial.SetFloat("_Alpha", currentLerpValue);
 

@@ -159,7 +159,7 @@ public class BooButtonContainer : Container
 			return;
 		}
 			
-		Messenger.Broadcast("BooButtonPressed");
+		Messenger.Broadcast("BooButtonPressed", true);
 		
 		// The delegate is set before the press animation starts, so the loop animation for the
 		// current state follows once the press finishes.

@@ -99,7 +99,7 @@ public abstract class ButtonContainer : Container
 				StartCoroutine("Animating", myAnimation.clip.length);
 			}
 		}
-		else
+		else if (testMA == null)
 		{
 			// Without a legacy Animation the callback is scheduled after zero seconds, so
 			// PostAnimation still runs.

@@ -126,7 +126,7 @@ public class ForParentsButtonContainer : ButtonContainer
 		while (currentLerpValue > 0.0f) {
 			float elapsedTime = Time.time - startTime;
 			
-			currentLerpValue = (float) Cubic.EaseOut(elapsedTime, 1.0, 0.0, moveTime);
+			currentLerpValue = (float) Cubic.EaseOut(elapsedTime, 1.0, -1.0, moveTime);
 			
 			rend.sharedMaterial.SetFloat("_Alpha", currentLerpValue);
 			

@@ -110,6 +110,7 @@ public class GhostContainer : Container {
 	
 	private bool hintDisplayQueued;
 	private bool wasVisibleLastFrame;
+	private int lastBooState;
 	public float smallBooInactivateButtonTime = 1;
 	
 	public float scaredBySnakeSpeed = 2;
@@ -364,6 +365,18 @@ public class GhostContainer : Container {
 		}
 		
 		wasVisibleLastFrame = IsVisible();
+		
+		// The boo button follows the ghost: far from the victim, close and visible, or close and hidden.
+		if(containsScareRect != null) {
+			int booState = !containsScareRect.Contains() ? 0 : (IsVisible() ? 1 : 2);
+			if(booState != lastBooState) {
+				lastBooState = booState;
+				PublicDelegate stateDelegate = booState == 0 ? FarFromVictim : (booState == 1 ? CloseToVictimAndVisible : CloseToVictimAndHidden);
+				if(stateDelegate != null) {
+					stateDelegate();
+				}
+			}
+		}
 		
 		// The mouth sound belongs only to the open-mouth loop. Any other active animator silences
 		// it.
@@ -1075,7 +1088,7 @@ public class GhostContainer : Container {
 	/// it gives a big boo with input locked.
 	/// </summary>
 	private void OnBooButtonPressed(bool isVictim) {
-		if(!isVictim) {
+		if(!isVictim || !containsScareRect.Contains()) {
 			MoveToBooPosition(false);
 			AnimateDistantBoo();
 		} else {

@@ -321,8 +321,8 @@ public class ZoomOnBooCamera : Container
 		for (int i = 0; i < startPositions.Length; i ++)
 		{
 			Vector3 lerpStartPosition = cameras[i].transform.position;
-			lerpPosition.z = defaultPosition.z;
-			startPositions[i] = lerpPosition;
+			lerpStartPosition.z = defaultPosition.z;
+			startPositions[i] = lerpStartPosition;
 		}
 		float currentLerpValue = 0f;
 		float startTime = Time.time;
