@@ -32,6 +32,10 @@ public class DecompressionHandler : MonoBehaviour
 	
 	public static void DecompressStructArray(ref ArchiveEntry[] entries)
 	{
+		for(int i = 0; i < entries.Length; ++i)
+		{
+			Decompress(entries[i].fileName, entries[i].toPath, entries[i].entryName);
+		}
 	}
 
 	private void Awake()
@@ -78,8 +82,7 @@ public class DecompressionHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records a streaming-assets path for every unmapped name without checking that the file
-	/// exists.
+	/// Records a streaming-assets path for every unmapped name whose unpacked bundle is there.
 	/// </summary>
 	private static void CheckBundleForVictims(string[] names)
 	{
@@ -87,7 +90,7 @@ public class DecompressionHandler : MonoBehaviour
 		{
 			string fileName = string.Format("{0}{1}{2}", GetBundlePath(), names[i], "_bundle.unity3d");
 
-			if(!VictimLoadPaths.ContainsKey(names[i]))
+			if(File.Exists(fileName) && !VictimLoadPaths.ContainsKey(names[i]))
 			{
 				VictimLoadPaths.Add(names[i], fileName);
 			}
