@@ -244,8 +244,9 @@ public class GhostContainer : Container {
 			ForceToDoor(0);			
 		}
 		// Runs the room-switch setup once on the first Start. Without it booBigAnimator and
-		// successAnimator would stay null and the room bounds and depth would never be set.
-		if(!hasSetupAnimsOnce){
+		// successAnimator would stay null and the room bounds and depth would never be set. While
+		// the start room is still loading, its "Pre Switch Room" and "Switched Room" do it.
+		if(!hasSetupAnimsOnce && RoomsHandler.GetCurrentRoom() != null){
 			// PreSwitchRoom must run before PostSwitchedRoom, because the reload only happens for
 			// animators that are null.
 			PreSwitchRoom(null);

@@ -108,6 +108,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
+			if (name == null) return null; // the engine reads a null name as an empty one: nothing found
 			if (name.Contains("/"))
 			{
 				string path = name.TrimStart('/');

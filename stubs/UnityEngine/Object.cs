@@ -39,7 +39,13 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { List<Object> l = InScene(type, true); return l.Count > 0 ? l[0] : null; }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return InScene(type, false).ToArray(); }
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = InScene(type, false); // an array of the asked type, as Unity gives
+			Array array = Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) array.SetValue(found[i], i);
+			return (Object[])array;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return InScene(typeof(T), false).ConvertAll(o => (T)o).ToArray(); }
 
 		// Active scene objects and their components (assets and inactive objects are not seen), in creation order.
