@@ -76,6 +76,7 @@ namespace IxneTro
 
 			Cache = new Dictionary<string, System.WeakReference> ();
 			List = new List<MeshLoadOperation> ();
+			StartCoroutine (Main ());
 		}
 
 		IEnumerator Main() {
@@ -162,6 +163,7 @@ namespace IxneTro
 
 				Cache.Add (assetPath, new System.WeakReference(operation));
 			}
+			operation.AddReference ();
 
 			if (operation.Asset != null || operation.State == MeshLoadOperationState.Done) {
 				operation.State = MeshLoadOperationState.Done;
