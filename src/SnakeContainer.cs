@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using IxneTro;
-using VirtualTouch;
 
 public class SnakeContainer : Container
 {
@@ -66,7 +65,7 @@ public class SnakeContainer : Container
         AnimateIdle();
     }
 
-    void OnRelease(VTouch touch, bool insideTouchArea)
+    void OnRelease(VirtualTouch.VTouch touch, bool insideTouchArea)
     {
         // Touch stays busy until Reset runs after the reaction to SmallBooFinished.
         touchInputParser.touchBusy = true;

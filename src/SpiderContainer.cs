@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using IxneTro;
 using UnityEngine;
-using VirtualTouch;
 
 public class SpiderContainer : Container
 {
@@ -151,7 +150,7 @@ public class SpiderContainer : Container
 
     }
 
-    void OnRelease(VTouch touch, bool insideTouchArea)
+    void OnRelease(VirtualTouch.VTouch touch, bool insideTouchArea)
     {
         CutTheRope();
     }
@@ -176,7 +175,7 @@ public class SpiderContainer : Container
     /// <summary>
     /// Pops to touchScale, then settles to holdScale after scaleBounceTime.
     /// </summary>
-    void SetMaxScale(VTouch touch, bool insideTouchArea)
+    void SetMaxScale(VirtualTouch.VTouch touch, bool insideTouchArea)
     {
         scaleOnTouch.SetScale(touchScale);
         StartCoroutine("SetHoldScaleDelayed");

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VirtualTouch;
 
 public class TutorialLampContainer : Container
 {
@@ -16,7 +15,7 @@ public class TutorialLampContainer : Container
     /// Fires once: the handler unsubscribes itself, so later taps don't raise the light or
     /// rebroadcast.
     /// </summary>
-    void OnRelease(VTouch touch, bool insideTouchArea)
+    void OnRelease(VirtualTouch.VTouch touch, bool insideTouchArea)
     {
         // Base light level is raised to 2 and applied right away.
         RoomsHandler.GetCurrentRoom().OverrideBaseLightLevel(2);
