@@ -44,8 +44,17 @@ namespace SevenZip.Compression.LZMA
             if (properties == null)
                 throw new InvalidOperationException("SetDecoderProperties was not called");
             long inStart = inStream.CanSeek ? inStream.Position : 0;
+            if (inStream.CanSeek)
+            {
+                // Packed LZMA data always starts with a zero byte (the range coder's first byte).
+                int first = inStream.ReadByte();
+                inStream.Position = inStart;
+                if (first != 0)
+                    throw new InvalidDataException("not LZMA data");
+            }
             // Not disposed: disposing LzmaStream would close the caller's input stream.
-            LzmaStream lzma = new LzmaStream(properties, inStream, -1, outSize);
+            // The rest of the input is all the packed data there is, so garbage ends there.
+            LzmaStream lzma = new LzmaStream(properties, inStream, inStream.CanSeek ? inStream.Length - inStart : -1, outSize);
             byte[] buffer = new byte[Math.Max(1, chunk)];
             long written = 0;
             while (true)
@@ -60,7 +69,11 @@ namespace SevenZip.Compression.LZMA
                     progress?.SetProgress(inStream.CanSeek ? inStream.Position - inStart : -1, written);
                 }
                 if (filled < buffer.Length)
+                {
+                    if (outSize >= 0 && written < outSize)
+                        throw new InvalidDataException("LZMA data ends before its " + outSize + " bytes");
                     yield break;
+                }
                 yield return null;
             }
         }
