@@ -1,5 +1,6 @@
 // Stand-in for the Unity 4 engine (UnityEngine): yield instructions, AsyncOperation/ResourceRequest and the coroutine scheduler.
 using System;
+using System.Threading;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -84,7 +85,7 @@ namespace UnityEngine
 			if (w is WaitForSeconds s) return Time.time >= c.time + s.seconds - 1e-6;
 			if (w is Coroutine n) return n.done;
 			if (w is AsyncOperation a) return a.isDone;
-			if (w is WWW www) return www.isDone;
+			if (w is WWW www) return SpinWait.SpinUntil(() => www.isDone, 10000); // the host runs frames faster than real time: a download finishes within the frame that waits for it
 			return true;
 		}
 

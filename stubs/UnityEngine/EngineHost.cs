@@ -199,6 +199,10 @@ namespace UnityEngine
 			foreach (Component c in go.components)
 			{
 				if (c is Renderer r && !r.enabled) sb.Append(" hidden");
+				if (c is Renderer m && m.sharedMaterial != null && m.sharedMaterial.m_Floats.ContainsKey(Shader.PropertyToID("_Alpha")))
+					sb.Append(" _Alpha=").Append(F(m.sharedMaterial.GetFloat("_Alpha")));
+				if (c is AudioSource a && a.isPlaying) sb.Append(" audio=").Append(a.clip ? a.clip.name : "?").Append("@").Append(F(a.volume));
+				if (c is GUITexture g) sb.Append(g.enabled ? " guiTexture=on" : " guiTexture=off");
 				string anim = AnimationName(c);
 				if (anim != null) sb.Append(" anim=").Append(anim);
 			}
@@ -339,6 +343,7 @@ namespace UnityEngine
 		{
 			Action place;
 			if (!scenes.TryGetValue(name, out place)) { Debug.LogError("Level '" + name + "' is not registered."); return; }
+			Debug.Log("Level \"" + name + "\" placed");
 			BeginDefer();
 			try { place(); }
 			catch (Exception e) { Debug.LogError(e.ToString()); }

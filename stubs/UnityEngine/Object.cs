@@ -163,7 +163,8 @@ namespace UnityEngine
 			}
 			if (UserClass(t) && depth < 7)
 			{
-				object n = Activator.CreateInstance(t, true);
+				// As Unity, a class without a parameterless constructor is made without running one.
+				object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 				CopyFields(v, n, t, map, depth + 1);
 				return n;
 			}

@@ -129,7 +129,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < live.Count; j++)
 				{
 					Collider2D a = live[i], b = live[j];
-					if ((a.isTrigger || b.isTrigger) && !ReferenceEquals(a.gameObject, b.gameObject) && a.bounds.Intersects(b.bounds))
+					if ((a.isTrigger || b.isTrigger) && !ReferenceEquals(a.gameObject, b.gameObject) && Overlap2D(a.bounds, b.bounds))
 						now.Add(new Pair(a, b));
 				}
 
@@ -151,6 +151,12 @@ namespace UnityEngine
 
 		/// <summary>For the host's Reset: forgets every overlap.</summary>
 		internal static void Clear() { s_Touching = new List<Pair>(); }
+
+		/// <summary>2D physics ignores z: boxes at different depths overlap when their x and y ranges do.</summary>
+		static bool Overlap2D(Bounds a, Bounds b)
+		{
+			return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y;
+		}
 
 		static bool Contains(List<Pair> pairs, Pair p)
 		{

@@ -107,7 +107,7 @@ namespace UnityEngine
 	{
 		Shader m_Shader;
 		Color m_Color = Color.white;
-		Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+		internal Dictionary<int, float> m_Floats = new Dictionary<int, float>();
 
 		public Material(Shader shader) { m_Shader = shader; }
 
