@@ -50,7 +50,7 @@ public static class Messenger {
 	}
 
 	public static void Broadcast<T>(string eventType, T arg1) {
-		Delegate[] listeners = GetListeners(eventType, typeof(Callback<T>));
+		Delegate[] listeners = GetListeners(eventType, typeof(Callback<T>), arg1);
 		if(listeners == null) {
 			return;
 		}
@@ -62,7 +62,7 @@ public static class Messenger {
 	}
 
 	public static void Broadcast<T, U>(string eventType, T arg1, U arg2) {
-		Delegate[] listeners = GetListeners(eventType, typeof(Callback<T, U>));
+		Delegate[] listeners = GetListeners(eventType, typeof(Callback<T, U>), arg1, arg2);
 		if(listeners == null) {
 			return;
 		}
@@ -122,10 +122,11 @@ public static class Messenger {
 	}
 
 	/// <summary>
-	/// A copy of the listeners, so listeners may add or remove listeners while the broadcast runs.
-	/// Null when nobody listens, or (logged) when the broadcast's arguments differ from theirs.
+	/// Logs the broadcast. A copy of the listeners, so listeners may add or remove listeners while the
+	/// broadcast runs. Null when nobody listens, or (logged) when the broadcast's arguments differ from theirs.
 	/// </summary>
-	private static Delegate[] GetListeners(string eventType, Type broadcastType) {
+	private static Delegate[] GetListeners(string eventType, Type broadcastType, params object[] args) {
+		Debug.Log("Message \"" + eventType + "\"" + (args.Length > 0 ? " (" + string.Join(", ", args) + ")" : ""));
 		Delegate listeners;
 		if(!eventTable.TryGetValue(eventType, out listeners)) {
 			return null;
