@@ -42,6 +42,9 @@ public class ClimbingVictimContainer : Container {
 	/// </summary>
 	void Climb(string victimName)
 	{
+		float[] offsets = { oldmanOffset, womanOffset, teenagerOffset, boyOffset, twinsOffset };
+		int index = System.Array.IndexOf(new string[] { "oldman", "woman", "teenager", "boy", "twins" }, victimName);
+		AddOffset(index < 0 ? 0 : offsets[index]);
 		animatorToUse = new AnimateQueued(animAssetToUse, myTransform, true);
 		animatorToUse.AnimateReversed();
 		

@@ -1092,6 +1092,10 @@ public class GhostContainer : Container {
 		if(!isVictim || !containsScareRect.Contains()) {
 			MoveToBooPosition(false);
 			AnimateDistantBoo();
+			// Only the snake's reactions unlock a distant boo; a press with no victim in reach does not wait for one.
+			if(isVictim) {
+				UnlockInputs();
+			}
 		} else {
 			if(containsScareRect.Contains()) {
 				if(RoomsHandler.IsNormalRoom()) {
