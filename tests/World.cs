@@ -1,0 +1,50 @@
+// The game as the host example starts it, fresh for each test: engine and game state reset, art and scenes
+// registered, the first scene placed; the log is kept for the test to read.
+using System;
+using System.IO;
+using System.Reflection;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class World
+{
+    static StringWriter log = new StringWriter();
+
+    /// <summary>Everything logged since the world started.</summary>
+    public static string Log => log.ToString();
+
+    /// <summary>A fresh world: the engine and the game's static state back to their start, then the scene placed.</summary>
+    public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null)
+    {
+        EngineHost.Reset();
+        ResetStatics(typeof(Messenger).Assembly);
+        log = new StringWriter();
+        EngineHost.Log = log;
+        Host.Setup(persistentDataPath);
+        EngineHost.LoadFirstScene(firstScene);
+    }
+
+    /// <summary>The game keeps session state in statics, as a Unity player does across scenes: a new process
+    /// would start them over, so each type's static initialisers run again.</summary>
+    static void ResetStatics(Assembly assembly)
+    {
+        foreach (Type type in assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition) continue;
+            if (type.TypeInitializer != null) { type.TypeInitializer.Invoke(null, null); continue; }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+        }
+    }
+
+    /// <summary>Lines of the log that contain the text, in order.</summary>
+    public static int Count(string text)
+    {
+        int n = 0;
+        foreach (string line in Log.Split('\n')) if (line.Contains(text)) n++;
+        return n;
+    }
+}
