@@ -7,10 +7,7 @@ public class MenuTests
     [Fact]
     public void PlayButtonLoadsBaseAndTheStartRoomOnce()
     {
-        World.Start();
-        Player.Wait(6);
-        Player.Tap(512, 173);
-        Player.Wait(4);
+        World.EnterGame();
         Assert.Equal(1, World.Count("Level \"Base\" placed"));
         Assert.Equal(1, World.Count("Level \"Attic\" placed"));
         Assert.Equal("Attic", RoomsHandler.CurrentRoomName());

@@ -17,10 +17,11 @@ public static class World
     public static string Log => log.ToString();
 
     /// <summary>A fresh world: the engine and the game's static state back to their start, then the scene placed.</summary>
-    public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null)
+    public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null, string startRoom = null)
     {
         EngineHost.Reset();
         ResetStatics(typeof(Messenger).Assembly);
+        if (startRoom != null) RoomsHandler.StartRoom = startRoom;
         log = new StringWriter();
         EngineHost.Log = log;
         Host.Setup(persistentDataPath);
@@ -38,6 +39,16 @@ public static class World
             foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                 if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
         }
+    }
+
+    /// <summary>From the title screen into the game as a player gets there: the play button, then Base and the
+    /// start room (the Attic unless another is given).</summary>
+    public static void EnterGame(string startRoom = null)
+    {
+        Start(startRoom: startRoom);
+        Player.Wait(6);
+        Player.Tap(512, 173);
+        Player.Wait(4);
     }
 
     /// <summary>Lines of the log that contain the text, in order.</summary>
