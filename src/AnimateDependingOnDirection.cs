@@ -75,7 +75,7 @@ public class AnimateDependingOnDirection : LightAnimationComponent {
 	/// restarted, only set to the new speed.
 	/// </summary>
 	private bool AnimateSlot(int slot, float speedMultiplier) {
-		MeshAnimationAsset anim = Get(anims, slot);
+		MeshAnimationAsset anim = InSlot(anims, slot);
 		if (anim == null) {
 			return false;
 		}
@@ -90,21 +90,10 @@ public class AnimateDependingOnDirection : LightAnimationComponent {
 	}
 
 	private void Play(int slot, int frame) {
-		animationToPlay = Get(anims, slot);
+		animationToPlay = InSlot(anims, slot);
 		if (animationToPlay == null) {
 			return;
 		}
-		myMeshAnimator.Animation = animationToPlay;
-		SetLoop(true);
-		myMeshAnimator.Stop(frame);
-		myMeshAnimator.Play(speedMultiplier);
-		PlayMatchingAnimation(true, Get(anims_Light, slot), Get(anims_Face, slot), speedMultiplier, frame);
-	}
-
-	private static MeshAnimationAsset Get(MeshAnimationAsset[] list, int slot) {
-		if (list == null || slot >= list.Length) {
-			return null;
-		}
-		return list[slot];
+		PlayFromFrame(animationToPlay, true, frame, speedMultiplier, InSlot(anims_Light, slot), InSlot(anims_Face, slot));
 	}
 }

@@ -90,11 +90,7 @@ public class AnimateMoveSmooth : LightAnimationComponent {
 		if (animationToPlay == null) {
 			return;
 		}
-		myMeshAnimator.Animation = animationToPlay;
-		SetLoop(true);
-		myMeshAnimator.Stop(frame);
-		myMeshAnimator.Play(speedMultiplier);
-		PlayMatchingAnimation(true, null, null, speedMultiplier, frame);
+		PlayFromFrame(animationToPlay, true, frame, speedMultiplier);
 	}
 
 	private bool IsFlyShowing() {

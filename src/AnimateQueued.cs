@@ -82,11 +82,7 @@ public class AnimateQueued : LightAnimationComponent {
 		if (animationToPlay == null) {
 			return;
 		}
-		myMeshAnimator.Animation = animationToPlay;
-		SetLoop(loop);
-		myMeshAnimator.Stop(frame);
-		myMeshAnimator.Play(speed);
-		PlayMatchingAnimation(loop, Pick(anims_Light), Pick(anims_Face), speed, frame);
+		PlayFromFrame(animationToPlay, loop, frame, speed, Pick(anims_Light), Pick(anims_Face));
 	}
 
 	private MeshAnimationAsset Pick(List<MeshAnimationAsset> list) {

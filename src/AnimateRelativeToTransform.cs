@@ -40,15 +40,11 @@ public class AnimateRelativeToTransform : LightAnimationComponent {
 		}
 		bool left = target.transform.position.x < myTransform.position.x;
 		int slot = left ? 0 : 1;
-		animationToPlay = Get(anims, slot);
+		animationToPlay = InSlot(anims, slot);
 		if (animationToPlay == null) {
 			return;
 		}
-		myMeshAnimator.Animation = animationToPlay;
-		SetLoop(false);
-		myMeshAnimator.Stop(frame);
-		myMeshAnimator.Play(speedMultiplier);
-		PlayMatchingAnimation(false, Get(anims_Light, slot), Get(anims_Face, slot), speedMultiplier, frame);
+		PlayFromFrame(animationToPlay, false, frame, speedMultiplier, InSlot(anims_Light, slot), InSlot(anims_Face, slot));
 		if (left) {
 			if (StartLeftOftTransformAnimation != null) {
 				StartLeftOftTransformAnimation(leftPosition, AnimationToPlayDuration());
@@ -58,12 +54,5 @@ public class AnimateRelativeToTransform : LightAnimationComponent {
 				StartRightOftTransformAnimation(rightPosition, AnimationToPlayDuration());
 			}
 		}
-	}
-
-	private static MeshAnimationAsset Get(MeshAnimationAsset[] list, int slot) {
-		if (list == null || slot >= list.Length) {
-			return null;
-		}
-		return list[slot];
 	}
 }

@@ -100,6 +100,22 @@ public abstract class LightAnimationComponent {
             }
         }
     }
+    /// <summary>
+    /// Plays the asset on the main animator from the given frame, and the matching ones with it.
+    /// </summary>
+    protected void PlayFromFrame(MeshAnimationAsset anim, bool loop, int frame, float speed, MeshAnimationAsset anim_Light = null, MeshAnimationAsset anim_Face = null) {
+        this.myMeshAnimator.Animation = anim;
+        this.SetLoop(loop);
+        this.myMeshAnimator.Stop(frame);
+        this.myMeshAnimator.Play(speed);
+        this.PlayMatchingAnimation(loop, anim_Light, anim_Face, speed, frame);
+    }
+    /// <summary>
+    /// The asset in that slot of a list, or null when the list is null or shorter.
+    /// </summary>
+    protected static MeshAnimationAsset InSlot(MeshAnimationAsset[] list, int slot) {
+        return (list == null || slot >= list.Length) ? null : list[slot];
+    }
     public void SetSpeedMultiplier(float speedMultiplier) {
         this.speedMultiplier = speedMultiplier;
     }
