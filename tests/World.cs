@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -29,15 +30,21 @@ public static class World
     }
 
     /// <summary>The game keeps session state in statics, as a Unity player does across scenes: a new process
-    /// would start them over, so each type's static initialisers run again.</summary>
+    /// would start them over, so each type's statics go back to their defaults and its initialisers run again.</summary>
     static void ResetStatics(Assembly assembly)
     {
         foreach (Type type in assembly.GetTypes())
         {
             if (type.IsGenericTypeDefinition) continue;
-            if (type.TypeInitializer != null) { type.TypeInitializer.Invoke(null, null); continue; }
-            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+            if (type.TypeInitializer == null) continue;
+            // ConstructorInfo.Invoke does not run a type initializer twice; a direct call does.
+            DynamicMethod rerun = new DynamicMethod("Rerun", null, Type.EmptyTypes, type.Module, true);
+            ILGenerator il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            rerun.Invoke(null, null);
         }
     }
 

@@ -17,7 +17,7 @@ public static class AndroidSettings
         }
     }
 
-    static readonly List<ToggleSetting> settings = new List<ToggleSetting>();
+    static List<ToggleSetting> settings = new List<ToggleSetting>();
 
     /// <summary>Stores the default when the key is unset; registering a key again replaces it.</summary>
     public static void RegisterSetting(ToggleSetting setting)
