@@ -10,6 +10,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        if (args.Length > 0 && args[0] == "meshlib") { MeshLibraryExample.Run(); return 0; }
         Host.Setup(args.Length > 0 ? args[0] : null);
         Console.WriteLine("persistentDataPath: " + EngineHost.PersistentDataPath);
         EngineHost.LoadFirstScene(Host.FirstScene);
