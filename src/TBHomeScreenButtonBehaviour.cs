@@ -45,11 +45,14 @@ public class TBHomeScreenButtonBehaviour : MonoBehaviour
 	public void ShowButton()
 	{
 		gameObject.guiTexture.enabled = true;
+		Texture texture = gameObject.guiTexture.texture;
+		Debug.Log("TBHomeScreenButton: shown at " + TargetRect + " with a " + (texture != null ? texture.width + "x" + texture.height : "missing") + " image, opens " + targetName + " " + targetURL + (showParentalLock ? " behind the parental lock" : ""));
 	}
 
 	public void HideButton()
 	{
 		gameObject.guiTexture.enabled = false;
+		Debug.Log("TBHomeScreenButton: hidden");
 	}
 
 	void Update()
