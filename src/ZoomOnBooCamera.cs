@@ -254,6 +254,8 @@ public class ZoomOnBooCamera : Container
 		// default position and size.
 		Camera.main.transform.position = defaultPosition;
 		Camera.main.orthographicSize = defaultOrthographicSize;
+		// Reset's ResetShake puts the cameras here before easing back, also after a zoom without a shake.
+		originPosition = newPos;
 
 		if (shake)
 		{
