@@ -1,7 +1,6 @@
 // Issues 11-14 as a player meets them: the Attic's lamp, dragging and hiding the ghost, a victim's arrival and a
 // lure, the boo and being spotted. Screen pixel (512 + 192 x, 384 + 192 y) is world point (x, y) in a room.
 using System;
-using System.Reflection;
 using Example;
 using IxneTro;
 using UnityEngine;
@@ -14,7 +13,7 @@ public class GameTests
     [Fact]
     public void LampTapLightsTheAtticAndFreesTheGhost()
     {
-        EnterGame();
+        World.EnterGame();
         Transform ghost = GameObject.Find("Ghost").transform;
         Camera light = GameObject.Find("LightCamera").camera;
         Assert.False(Shown(ghost));
@@ -40,44 +39,44 @@ public class GameTests
     [Fact]
     public void DraggedGhostFollowsTheFingerScalesTiltsAndFlies()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(6);                                            // the victim came in; the ghost is free again
         Transform ghost = GameObject.Find("Ghost").transform;
         Down(666, 576);                                            // the ghost at (0.8, 1)
         MoveTo(300, 450, 0.5f);                                    // left, to (-1.1, 0.34)
         Assert.Equal(1.1f, ghost.localScale.x, 2);                 // holdScale
         Assert.InRange(ghost.eulerAngles.z, 3f, 30f);              // leaning into the motion
-        Assert.Equal("Ghost_FlyLeft", Playing(ghost));
+        Assert.Equal("Ghost_FlyLeft", World.Playing(ghost));
         MoveTo(300, 450, 0.5f);                                    // held still: it catches up, raised a little
         Assert.Equal(-1.1f, ghost.position.x, 1);
         Assert.InRange(ghost.position.y, 0.34f, 0.6f);
         MoveTo(400, 450, 0.3f);                                    // right
-        Assert.Equal("Ghost_FlyRight", Playing(ghost));
+        Assert.Equal("Ghost_FlyRight", World.Playing(ghost));
         Up();
         Player.Wait(1.5f);
         Assert.Equal(1, World.Count("Message \"ReleaseGhost\""));
         Assert.Equal(1f, ghost.localScale.x, 2);                   // default scale again
         Assert.True(ghost.eulerAngles.z < 1 || ghost.eulerAngles.z > 359);   // upright
         Assert.Equal(-0.58f, ghost.position.x, 1);
-        Assert.StartsWith("Ghost_Idle", Playing(ghost));
+        Assert.StartsWith("Ghost_Idle", World.Playing(ghost));
     }
 
     [Fact]
     public void GhostReleasedInAHidingSpotHidesThereAndAPickShowsIt()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(6);
         Transform ghost = GameObject.Find("Ghost").transform;
         Transform clock = GameObject.Find("Clock").transform;
         Down(666, 576);
         MoveTo(493, 499, 0.6f);                                    // over the clock (-0.1, 0.6)
-        Assert.Equal("Clock_Reveal", Playing(clock));
+        Assert.Equal("Clock_Reveal", World.Playing(clock));
         Up();
         Player.Wait(1.5f);
         Assert.Equal(1, World.Count("Message \"GoToHotSpot\" (GhostSpot"));
         Assert.Equal((Vector2)clock.Find("GhostSpot").position, (Vector2)ghost.position);
         Assert.All(ghost.GetComponentsInChildren<Renderer>(), r => Assert.False(r.enabled));
-        Assert.Equal("Clock_Hide", Playing(clock));
+        Assert.Equal("Clock_Hide", World.Playing(clock));
 
         Down(493, 499);                                            // a later pick shows it
         Assert.True(Shown(ghost));
@@ -85,7 +84,7 @@ public class GameTests
         Up();
         Player.Wait(1);
         Assert.True(Shown(ghost));
-        Assert.Equal("Clock_Reset", Playing(clock));
+        Assert.Equal("Clock_Reset", World.Playing(clock));
     }
 
     // ------------------------------------------------------------------------------------------ issue 13
@@ -93,17 +92,17 @@ public class GameTests
     [Fact]
     public void AVictimArrivesOnceTheGhostHasListened()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<VictimContainer>());
         Player.Wait(3);                                            // "Listen" 3.5 s after the switch
-        Assert.Equal("Ghost_Listen", Playing(GameObject.Find("Ghost").transform));
+        Assert.Equal("Ghost_Listen", World.Playing(GameObject.Find("Ghost").transform));
         Player.Wait(3);
-        AssertInOrder("Message \"Listen\"", "Message \"DoAutoSpawn\"", "Message \"Spawn\" (Victim(Clone)", "Message \"VictimCompletelySpawned\"");
+        World.InOrder("Message \"Listen\"", "Message \"DoAutoSpawn\"", "Message \"Spawn\" (Victim(Clone)", "Message \"VictimCompletelySpawned\"");
         Assert.True(DecompressionHandler.GetVictimsLoadDict().ContainsKey(VictimMetaData.currentVictim));
         VictimContainer victim = Assert.Single(UnityEngine.Object.FindObjectsOfType<VictimContainer>());
         Assert.True(victim.transform.position.x > 2.35f);          // walking in from beyond the door
-        Assert.Equal(VictimMetaData.currentVictim + "_WalkingLeft", Playing(victim.transform));
-        Assert.StartsWith("Ghost_Idle", Playing(GameObject.Find("Ghost").transform));
+        Assert.Equal(VictimMetaData.currentVictim + "_WalkingLeft", World.Playing(victim.transform));
+        Assert.StartsWith("Ghost_Idle", World.Playing(GameObject.Find("Ghost").transform));
         Assert.True(WaitUntil(() => World.Count("Message \"Reached\"") == 1, 12));
         Assert.Equal(GameObject.Find("Spawner").transform.position.x, victim.transform.position.x);
     }
@@ -111,7 +110,7 @@ public class GameTests
     [Fact]
     public void ALureDrawsTheVictimToItsSpotAndItInteracts()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(6);
         Transform victim = UnityEngine.Object.FindObjectOfType<VictimContainer>().transform;
         Transform spot = GameObject.Find("SofaSpot1").transform;
@@ -120,7 +119,7 @@ public class GameTests
         Assert.Equal(1, World.Count("Message \"Lure\" (Sofa"));
         Assert.Equal((Vector2)spot.position, (Vector2)victim.position);   // "Reached" the exact spot
         Player.Wait(1.5f);
-        Assert.Equal(VictimMetaData.currentVictim + "_SittingIdle", Playing(victim));
+        Assert.Equal(VictimMetaData.currentVictim + "_SittingIdle", World.Playing(victim));
     }
 
     // ------------------------------------------------------------------------------------------ issue 14
@@ -128,7 +127,7 @@ public class GameTests
     [Fact]
     public void HiddenBigBooMakesTheVictimRunOut()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(6);
         Transform ghost = GameObject.Find("Ghost").transform;
         Player.Drag(666, 576, 493, 499, 0.6f);                     // into the clock
@@ -137,13 +136,13 @@ public class GameTests
         Player.Tap(936, 88);                                       // the boo button
         Player.Wait(0.7f);
         Assert.Equal(1, World.Count("Message \"HiddenBigBoo\""));
-        Assert.StartsWith("Ghost_BooBig", Playing(ghost));
-        Assert.StartsWith(VictimMetaData.currentVictim + "_ScaredLarge", Playing(victim));
+        Assert.StartsWith("Ghost_BooBig", World.Playing(ghost));
+        Assert.StartsWith(VictimMetaData.currentVictim + "_ScaredLarge", World.Playing(victim));
         Assert.True(WaitUntil(() => World.Count("Message \"VictimLeftScreen\"") == 1, 8));
-        AssertInOrder("Message \"StartRunningOut\"", "Message \"VictimLeftScreen\" (" + VictimMetaData.currentVictim + ")");
+        World.InOrder("Message \"StartRunningOut\"", "Message \"VictimLeftScreen\" (" + VictimMetaData.currentVictim + ")");
         Assert.True(victim.position.x > GameObject.FindWithTag("VictimDoor").transform.position.x);
-        Assert.Equal(VictimMetaData.currentVictim + "_RunningRight", Playing(victim));
-        Assert.True(WaitUntil(() => Playing(ghost).StartsWith("Ghost_Success"), 2));
+        Assert.Equal(VictimMetaData.currentVictim + "_RunningRight", World.Playing(victim));
+        Assert.True(WaitUntil(() => World.Playing(ghost).StartsWith("Ghost_Success"), 2));
         Player.Wait(6);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<VictimContainer>());
     }
@@ -151,15 +150,15 @@ public class GameTests
     [Fact]
     public void AVisibleGhostInTheVictimsLightIsSpottedThenFlees()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(14.5f);                                        // the victim idles by the spawner (-0.5)
         Transform ghost = GameObject.Find("Ghost").transform;
         Transform victim = UnityEngine.Object.FindObjectOfType<VictimContainer>().transform;
         Player.Drag(666, 576, 627, 326, 0.6f);                     // into its light, right of it
         Assert.Equal(1, World.Count("Message \"Ghost Spotted\""));
         Assert.Equal(1, World.Count("Message \"SpotPosition\" (GreetRight"));
-        Assert.Equal("Ghost_Spotted", Playing(ghost));
-        Assert.Equal(VictimMetaData.currentVictim + "_DiscoverRight", Playing(victim));
+        Assert.Equal("Ghost_Spotted", World.Playing(ghost));
+        Assert.Equal(VictimMetaData.currentVictim + "_DiscoverRight", World.Playing(victim));
         Player.Drag(Screen(ghost).x, Screen(ghost).y, 300, 500, 0.3f);     // locked meanwhile
         Assert.Equal(0, World.Count("Message \"ReleaseGhost\""));
         Player.Tap(936, 88);                                       // so is the boo button
@@ -175,7 +174,7 @@ public class GameTests
     [Fact]
     public void BooButtonFollowsTheGhostAndABooOutOfReachIsSmall()
     {
-        EnterGame("LivingRoom");
+        World.EnterGame("LivingRoom");
         Player.Wait(6);                                            // the victim is still at the door, far
         Transform ghost = GameObject.Find("Ghost").transform;
         Transform button = GameObject.Find("BooButton").transform;
@@ -185,30 +184,20 @@ public class GameTests
         Assert.Equal(1, World.Count("Message \"BooButtonPressed\" (True)"));
         Assert.Equal(1, World.Count("Message \"SmallBoo\""));
         Assert.Equal(0, World.Count("Message \"HiddenBigBoo\"") + World.Count("Message \"VisibleBigBoo\""));
-        Assert.Equal("Ghost_BooSmall", Playing(ghost));
-        Assert.Equal("BooButton_DefaultPress", Playing(button));
+        Assert.Equal("Ghost_BooSmall", World.Playing(ghost));
+        Assert.Equal("BooButton_DefaultPress", World.Playing(button));
         Assert.True(WaitUntil(() => World.Count("Message \"SmallBooFinished\"") == 1, 2));
-        Assert.Equal(VictimMetaData.currentVictim + "_WalkingLeft", Playing(victim));
+        Assert.Equal(VictimMetaData.currentVictim + "_WalkingLeft", World.Playing(victim));
 
         Player.Drag(Screen(ghost).x, Screen(ghost).y, 493, 499, 0.6f);    // hidden in the clock, the victim far
         Player.Wait(0.5f);
-        Assert.Equal("BooButton_DefaultLoop", Playing(button));
-        Assert.True(WaitUntil(() => Playing(button) == "BooButton_MediumStart", 8));   // it comes close
+        Assert.Equal("BooButton_DefaultLoop", World.Playing(button));
+        Assert.True(WaitUntil(() => World.Playing(button) == "BooButton_MediumStart", 8));   // it comes close
         Player.Drag(493, 499, 300, 500, 0.6f);                     // out and visible: a calm victim's default
-        Assert.StartsWith("BooButton_Default", Playing(button));
+        Assert.StartsWith("BooButton_Default", World.Playing(button));
     }
 
     // ------------------------------------------------------------------------------------------ helpers
-
-    /// <summary>World.EnterGame, with the victims' on-screen test as a process has it.</summary>
-    static void EnterGame(string startRoom = null)
-    {
-        World.EnterGame(startRoom);
-        // A process meets its first victim in the Attic, unzoomed, and the victims' on-screen test keeps that
-        // camera's planes (a static, set once); started elsewhere the first victim would take them zoomed on the listen.
-        typeof(VictimContainer).GetField("testOutsideViewPlanes", BindingFlags.NonPublic | BindingFlags.Static)
-            .SetValue(null, GeometryUtility.CalculateFrustumPlanes(Camera.main));
-    }
 
     static Vector2 finger;
 
@@ -271,21 +260,5 @@ public class GameTests
 
     static Vector2 Screen(Transform t) => new Vector2(512 + 192 * t.position.x, 384 + 192 * t.position.y);
 
-    static string Playing(Transform owner)
-    {
-        MeshAnimationAsset animation = owner.Find("Animator").GetComponent<MeshAnimator>().Animation;
-        return animation == null ? null : animation.name;
-    }
-
     static bool Shown(Transform owner) => owner.Find("Animator").renderer.enabled;
-
-    static void AssertInOrder(params string[] texts)
-    {
-        int at = 0;
-        foreach (string text in texts)
-        {
-            at = World.Log.IndexOf(text, at, StringComparison.Ordinal);
-            Assert.True(at >= 0, "not in order: " + text);
-        }
-    }
 }

@@ -9,17 +9,7 @@ using Xunit;
 
 public class RuleTests
 {
-    /// <summary>A fresh engine with no scene, a fresh message table and room state; returns the log.</summary>
-    static StringWriter Fresh()
-    {
-        EngineHost.Reset();
-        typeof(Messenger).TypeInitializer.Invoke(null, null);
-        VirtualTouch.inputBusy = false;
-        RoomsHandler.Reset();
-        StringWriter log = new();
-        EngineHost.Log = log;
-        return log;
-    }
+    static void Fresh() => World.Reset();
 
     /// <summary>A script on an object that listens and hosts coroutines.</summary>
     class Probe : MonoBehaviour
@@ -40,7 +30,7 @@ public class RuleTests
     [Fact]
     public void MessengerCallsLiveListenersInOrderAndRefusesOtherSignatures()
     {
-        StringWriter log = Fresh();
+        Fresh();
         List<string> heard = new();
         Probe doomed = NewProbe("Doomed", heard), last = NewProbe("Last", heard);
         Callback<int> late = n => heard.Add("late " + n);
@@ -67,8 +57,8 @@ public class RuleTests
         Messenger.Broadcast("Ping", 4);
 
         Assert.Equal(new[] { "first 1", "Doomed 1", "Last 1", "first 2", "late 2", "first 4", "late 4" }, heard);
-        Assert.Contains("ERROR: Messenger: listener", log.ToString());
-        Assert.Contains("ERROR: Messenger: broadcast of \"Ping\" with (no arguments)", log.ToString());
+        Assert.Contains("ERROR: Messenger: listener", World.Log);
+        Assert.Contains("ERROR: Messenger: broadcast of \"Ping\" with (no arguments)", World.Log);
     }
 
     static TouchInputParser Parser(string name, float z, List<string> heard)
@@ -237,7 +227,7 @@ public class RuleTests
     [Fact]
     public void SwitchingRoomsLightsTheRoomThenAnnouncesItBeforeAndAfter()
     {
-        StringWriter log = Fresh();
+        Fresh();
         new GameObject("LightCamera").AddComponent<Camera>().gameObject.AddComponent<LightCamera>();
         EngineHost.RegisterScene("Kitchen", () => Room("Kitchen", 0.8f));
         RoomsHandler.setupGame = true;   // Base is there
@@ -266,6 +256,6 @@ public class RuleTests
         Assert.Same(RoomsHandler.LoadedRooms["Kitchen"], RoomsHandler.GetCurrentRoom());
         Assert.True(RoomsHandler.IsNormalRoom() && !VirtualTouch.inputBusy);
         Assert.True(GameObject.Find("LightCamera").GetComponent<Camera>().enabled);
-        Assert.DoesNotContain("ERROR", log.ToString());
+        Assert.DoesNotContain("ERROR", World.Log);
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using Example;
+using IxneTro;
 using UnityEngine;
 using Xunit;
 
@@ -20,13 +21,19 @@ public static class World
     /// <summary>A fresh world: the engine and the game's static state back to their start, then the scene placed.</summary>
     public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null, string startRoom = null)
     {
-        EngineHost.Reset();
-        ResetStatics(typeof(Messenger).Assembly);
+        Reset();
         if (startRoom != null) RoomsHandler.StartRoom = startRoom;
-        log = new StringWriter();
-        EngineHost.Log = log;
         Host.Setup(persistentDataPath);
         EngineHost.LoadFirstScene(firstScene);
+    }
+
+    /// <summary>An empty world: no scene, nothing registered, the game's statics and the log started over.</summary>
+    public static void Reset()
+    {
+        EngineHost.Reset();
+        ResetStatics(typeof(Messenger).Assembly);
+        log = new StringWriter();
+        EngineHost.Log = log;
     }
 
     /// <summary>The game keeps session state in statics, as a Unity player does across scenes: a new process
@@ -56,6 +63,29 @@ public static class World
         Player.Wait(6);
         Player.Tap(512, 173);
         Player.Wait(4);
+        // The victims' on-screen test keeps the planes of the camera that saw the first victim (a static): in a
+        // process that is the Attic's, unzoomed; a first victim met in another room would take them zoomed.
+        typeof(VictimContainer).GetField("testOutsideViewPlanes", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, GeometryUtility.CalculateFrustumPlanes(Camera.main));
+    }
+
+    /// <summary>Each text is in the log after the one before.</summary>
+    public static void InOrder(params string[] texts)
+    {
+        int at = 0;
+        foreach (string text in texts)
+        {
+            int found = Log.IndexOf(text, at, StringComparison.Ordinal);
+            Assert.True(found >= 0, "missing in order: " + text);
+            at = found + text.Length;
+        }
+    }
+
+    /// <summary>The animation an object's "Animator" child shows.</summary>
+    public static string Playing(Transform owner)
+    {
+        MeshAnimationAsset animation = owner.Find("Animator").GetComponent<MeshAnimator>().Animation;
+        return animation == null ? null : animation.name;
     }
 
     /// <summary>Lines of the log that contain the text, in order.</summary>
