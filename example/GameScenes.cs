@@ -3,7 +3,7 @@
 // (tutorial), "HallwayNorth" (path points between its doors), the victim rooms "LivingRoom", "Nursery",
 // "BedRoom" and "Kitchen", the "Closet" (the snake) and "StairsWest" (the dog). Each room's root is named as
 // its scene and carries CRoom. Doors (name -> target room, where the ghost comes out; * = victim door):
-//   Attic.Right* -> HallwayNorth.Up          HallwayNorth.Up -> Attic.Right
+//   Attic.Right* -> HallwayNorth.Up          (no way back up to the Attic)
 //   HallwayNorth.Left* -> LivingRoom.Right   LivingRoom.Right* -> HallwayNorth.Left
 //   HallwayNorth.Right* -> Kitchen.Left      Kitchen.Left* -> HallwayNorth.Right
 //   HallwayNorth.Down -> StairsWest.Up       StairsWest.Up -> HallwayNorth.Down
@@ -416,7 +416,7 @@ public static class GameScenes
     // ---------------------------------------------------------------------------------------------- HallwayNorth
 
     /// <summary>
-    /// Doors left (LivingRoom), right (Kitchen), up (Attic), down (StairsWest). A fleeing victim runs the path
+    /// Doors left (LivingRoom), right (Kitchen), down (StairsWest); the ghost arrives from the Attic at "HallwayNorth.Up". A fleeing victim runs the path
     /// points from the door it came in by to the door it leaves by (off screen at both ends), panting in the
     /// middle.
     /// </summary>
@@ -425,8 +425,9 @@ public static class GameScenes
         BooPositions(room, new Vector2(-1.2f, 0), new Vector2(1.2f, 0));
         DoorContainer left = SideDoor(room, "HallwayNorth.Left", -2.35f, "LivingRoom", "LivingRoom.Right", victimDoor: true);
         DoorContainer right = SideDoor(room, "HallwayNorth.Right", 2.35f, "Kitchen", "Kitchen.Left", victimDoor: true);
-        Door(room, "HallwayNorth.Up", new Vector3(0, 0.6f, 0), "Attic", "Attic.Right", false,
-            new Vector3(0, 0.2f, 0), new Vector2(0.8f, 1.2f));
+        // The hatch up to the Attic: the ghost comes down through it and does not go back up (the tutorial is over).
+        Obj("HallwayNorth.Up", new Vector3(0, 0.6f, 0), room);
+        Obj("HallwayNorth.UpFinish", new Vector3(0, 0.2f, 0), room);
         Door(room, "HallwayNorth.Down", new Vector3(-0.9f, -2f, 0), "StairsWest", "StairsWest.Up", false,
             new Vector3(-0.9f, -1.1f, 0), new Vector2(0.8f, 0.5f));
 

@@ -1,6 +1,5 @@
 // The rules the jobs rest on, each on a small setup placed as a scene would place it, on a fresh engine.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Example;
 using IxneTro;
