@@ -43,7 +43,6 @@ namespace UnityEngine
 
 		public static TextWriter Log = Console.Out;
 		public static readonly List<string> Calls = new List<string>();
-		public static Func<string, Type, Object> AssetResolver;
 
 		static EngineHost() { Defaults(); }
 
@@ -167,7 +166,7 @@ namespace UnityEngine
 			foreach (GameObject p in prefabs) DestroyNow(p);
 			objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); prefabs.Clear(); loads.Clear();
 			deferred.Clear(); deferDepth = 0;
-			scenes.Clear(); assets.Clear(); Resources.resolved.Clear(); AssetResolver = null;
+			scenes.Clear(); assets.Clear();
 			Scheduler.Clear();
 			touches = new Touch[0]; keysPressed.Clear(); MousePosition = default(Vector3); MouseDown = MouseUp = false; GuiClick = null;
 			Input.Reset();
