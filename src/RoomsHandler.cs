@@ -215,8 +215,7 @@ public class RoomsHandler : MonoBehaviour {
 			return next;
 		}
 		foreach (string victim in free) {
-			string placedIn;
-			if (victimRooms.TryGetValue(victim, out placedIn)) {
+			if (victimRooms.ContainsKey(victim)) {
 				return victim;
 			}
 		}
