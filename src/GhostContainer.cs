@@ -110,7 +110,6 @@ public class GhostContainer : Container {
 	
 	private bool hintDisplayQueued;
 	private bool wasVisibleLastFrame;
-	private int lastBooState;
 	public float smallBooInactivateButtonTime = 1;
 	
 	public float scaredBySnakeSpeed = 2;
@@ -367,15 +366,12 @@ public class GhostContainer : Container {
 		
 		wasVisibleLastFrame = IsVisible();
 		
-		// The boo button follows the ghost: far from the victim, close and visible, or close and hidden.
+		// The boo button follows the ghost every frame (far from the victim, close and visible, or
+		// close and hidden), so it also follows the victim's nerves; it skips a state it is already in.
 		if(containsScareRect != null) {
-			int booState = !containsScareRect.Contains() ? 0 : (IsVisible() ? 1 : 2);
-			if(booState != lastBooState) {
-				lastBooState = booState;
-				PublicDelegate stateDelegate = booState == 0 ? FarFromVictim : (booState == 1 ? CloseToVictimAndVisible : CloseToVictimAndHidden);
-				if(stateDelegate != null) {
-					stateDelegate();
-				}
+			PublicDelegate stateDelegate = !containsScareRect.Contains() ? FarFromVictim : (IsVisible() ? CloseToVictimAndVisible : CloseToVictimAndHidden);
+			if(stateDelegate != null) {
+				stateDelegate();
 			}
 		}
 		
@@ -1089,7 +1085,13 @@ public class GhostContainer : Container {
 	/// it gives a big boo with input locked.
 	/// </summary>
 	private void OnBooButtonPressed(bool isVictim) {
-		if(!isVictim || !containsScareRect.Contains()) {
+		// No victim yet (none spawned in this session) counts as no victim in reach.
+		if(!isVictim || containsScareRect == null || !containsScareRect.Contains()) {
+			// A locked or hidden ghost stays as it is; the boo button comes back as after a small boo.
+			if(isVictim && (touchInputParser.touchBusy || hidden)) {
+				StartCoroutine(BroadcastDelayed("SmallBooFinished", smallBooInactivateButtonTime));
+				return;
+			}
 			MoveToBooPosition(false);
 			AnimateDistantBoo();
 			// Only the snake's reactions unlock a distant boo; a press with no victim in reach does not wait for one.

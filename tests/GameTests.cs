@@ -195,6 +195,27 @@ public class GameTests
         Assert.True(WaitUntil(() => World.Playing(button) == "BooButton_MediumStart", 8));   // it comes close
         Player.Drag(493, 499, 300, 500, 0.6f);                     // out and visible: a calm victim's default
         Assert.StartsWith("BooButton_Default", World.Playing(button));
+        Player.Wait(3);                                            // it stands close below the ghost
+        Assert.Equal("BooButton_DefaultLoop", World.Playing(button));
+        Player.Tap(666, 430);                                      // the vase, then the portrait: it turns nervous
+        Player.Tap(350, 610);
+        Assert.True(WaitUntil(() => World.Count("Message \"StartHeartBeat\"") > 0, 6));
+        Assert.True(WaitUntil(() => World.Playing(button) == "BooButton_MediumLoop", 3));
+    }
+
+    [Fact]
+    public void ABooOutOfReachLeavesALockedOrHiddenGhostAsItIs()
+    {
+        World.EnterGame();
+        Transform ghost = GameObject.Find("Ghost").transform;
+        Player.Tap(150, 259);                                      // the victim, before the lamp: the ghost is locked
+        Player.Wait(1.5f);
+        Assert.Equal(1, World.Count("Message \"BooButtonPressed\" (True)"));
+        Assert.Equal(0, World.Count("Message \"SmallBoo\""));
+        Assert.Equal(1, World.Count("Message \"SmallBooFinished\""));   // the button comes back
+        Assert.Equal(new Vector2(0.8f, 1f), (Vector2)ghost.position);
+        Assert.False(Shown(ghost));
+        Assert.True(ghost.GetComponent<TouchInputParser>().touchBusy);
     }
 
     // ------------------------------------------------------------------------------------------ helpers

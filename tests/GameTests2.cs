@@ -243,5 +243,8 @@ public class GameTests2
         Assert.InRange(loadedAfterFade, 1.09f, 1.2f);
         Assert.Equal("HallwayNorth", RoomsHandler.CurrentRoomName());
         Assert.Equal(2, World.Count("Level \"HallwayNorth\" placed"));
+        Player.Tap(936, 88);                             // no victim yet in the new session: a small boo
+        Assert.Equal(0, World.Count("Exception"));
+        Assert.Equal(1, World.Count("Message \"SmallBoo\""));
     }
 }
