@@ -101,7 +101,7 @@ public abstract class ButtonContainer : Container
 		}
 		else if (testMA == null)
 		{
-			// Without a legacy Animation the callback is scheduled after zero seconds, so
+			// With neither animation the callback is scheduled after zero seconds, so
 			// PostAnimation still runs.
 			StartCoroutine("Animating", 0);
 		}

@@ -42,9 +42,14 @@ public class ClimbingVictimContainer : Container {
 	/// </summary>
 	void Climb(string victimName)
 	{
-		float[] offsets = { oldmanOffset, womanOffset, teenagerOffset, boyOffset, twinsOffset };
-		int index = System.Array.IndexOf(new string[] { "oldman", "woman", "teenager", "boy", "twins" }, victimName);
-		AddOffset(index < 0 ? 0 : offsets[index]);
+		switch (victimName)
+		{
+			case "oldman": AddOffset(oldmanOffset); break;
+			case "woman": AddOffset(womanOffset); break;
+			case "teenager": AddOffset(teenagerOffset); break;
+			case "boy": AddOffset(boyOffset); break;
+			case "twins": AddOffset(twinsOffset); break;
+		}
 		animatorToUse = new AnimateQueued(animAssetToUse, myTransform, true);
 		animatorToUse.AnimateReversed();
 		

@@ -119,6 +119,9 @@ public class TBHomeScreenButton : MonoBehaviour {
 			// succeed.
 			cachedParams.texture = www.texture;
 			CreateAndShowButton();
+		} else {
+			// Nothing stays cached after a failed fetch, so the next button fetches again.
+			cachedParams = null;
 		}
 	}
 	
@@ -181,6 +184,7 @@ public class TBHomeScreenButton : MonoBehaviour {
 		
 		} catch( Exception e ) {
 			Debug.Log("TBHomeScreenButtonLoader: Error parsing JSON response: " + e);
+			cachedParams = null;
 		}
 	}
 	

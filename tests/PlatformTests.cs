@@ -107,6 +107,13 @@ public class PlatformTests
         ShowHomeScreenButton(service);
         Assert.Equal(1, World.Count("TBHomeScreenButtonLoader: Error parsing JSON response"));
         Assert.Null(GameObject.Find("HomeScreenButtonObject"));
+        // Nothing was cached: once the service answers again, the next button (after a scene load) fetches.
+        service.RawResponse = null;
+        Application.LoadLevel(Host.FirstScene);
+        Player.Wait(0.1f);
+        ShowHomeScreenButton(service);
+        Assert.Equal(2, World.Count("@@@ REQUEST: "));
+        Assert.Equal(new Rect(16, 16, 64, 64), GameObject.Find("HomeScreenButtonObject").GetComponent<TBHomeScreenButtonBehaviour>().TargetRect);
     }
 
     /// <summary>As an app that wants the button places it (example/HomeScreenExample.cs), then frames run.</summary>
