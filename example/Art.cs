@@ -12,7 +12,6 @@ public static class Art
     /// <summary>Victim frames stand on the ground (pivot at the feet); other frames are centred.</summary>
     public static readonly Bounds VictimBox = new(new Vector3(0, 0.75f, 0), new Vector3(1f, 1.5f, 0));
     public static readonly Bounds GhostBox = new(Vector3.zero, new Vector3(0.8f, 0.8f, 0));
-    public static readonly Bounds ButtonBox = new(Vector3.zero, new Vector3(1.2f, 0.6f, 0));
 
     static readonly Dictionary<string, MeshAsset[]> framePools = new();
 

@@ -1,11 +1,10 @@
 // Stand-in for the home-screen button service (an ad-like web service that tells an app which button to show
 // and serves its image): a small HTTP server on 127.0.0.1. Plain .NET, compiled by the example and the tests,
 // not by the game. GET <BaseURL>?bundleId=...&platform=... answers the configuration JSON that
-// TBHomeScreenButton.ParseResponse reads; GET <root>/button.png answers a small PNG.
+// TBHomeScreenButton.ParseResponse reads; GET <root>/button.png answers the 64 x 64 PNG kept beside this file.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -105,7 +104,7 @@ public class HomeScreenService : IDisposable
             }
             else if (path == ImagePath)
             {
-                body = Png(ImageSize, ImageSize, 0xE0, 0x40, 0x90);
+                body = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "button.png"));
                 type = "image/png";
             }
             else
@@ -121,55 +120,5 @@ public class HomeScreenService : IDisposable
         response.ContentLength64 = body.Length;
         response.OutputStream.Write(body, 0, body.Length);
         response.Close();
-    }
-
-    /// <summary>A PNG of one colour (8-bit RGB).</summary>
-    static byte[] Png(int width, int height, byte r, byte g, byte b)
-    {
-        byte[] raw = new byte[height * (1 + width * 3)];
-        for (int y = 0, i = 0; y < height; y++)
-        {
-            raw[i++] = 0; // filter: none
-            for (int x = 0; x < width; x++) { raw[i++] = r; raw[i++] = g; raw[i++] = b; }
-        }
-        MemoryStream packed = new MemoryStream();
-        using (ZLibStream z = new ZLibStream(packed, CompressionLevel.Optimal, true)) z.Write(raw, 0, raw.Length);
-
-        MemoryStream png = new MemoryStream();
-        png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-        byte[] header = new byte[13];
-        BigEndian(header, 0, (uint)width);
-        BigEndian(header, 4, (uint)height);
-        header[8] = 8; header[9] = 2; // bit depth 8, colour type RGB
-        Chunk(png, "IHDR", header);
-        Chunk(png, "IDAT", packed.ToArray());
-        Chunk(png, "IEND", new byte[0]);
-        return png.ToArray();
-    }
-
-    static void Chunk(Stream s, string type, byte[] data)
-    {
-        byte[] buf = new byte[12 + data.Length];
-        BigEndian(buf, 0, (uint)data.Length);
-        Encoding.ASCII.GetBytes(type, 0, 4, buf, 4);
-        Buffer.BlockCopy(data, 0, buf, 8, data.Length);
-        BigEndian(buf, 8 + data.Length, Crc32(buf, 4, 4 + data.Length));
-        s.Write(buf, 0, buf.Length);
-    }
-
-    static void BigEndian(byte[] buf, int at, uint v)
-    {
-        buf[at] = (byte)(v >> 24); buf[at + 1] = (byte)(v >> 16); buf[at + 2] = (byte)(v >> 8); buf[at + 3] = (byte)v;
-    }
-
-    static uint Crc32(byte[] buf, int offset, int count)
-    {
-        uint crc = 0xFFFFFFFF;
-        for (int i = offset; i < offset + count; i++)
-        {
-            crc ^= buf[i];
-            for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-        }
-        return ~crc;
     }
 }

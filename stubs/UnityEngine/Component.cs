@@ -21,9 +21,6 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type t) { return go.GetComponentInChildren(t); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 
 		// Unity 4 shortcut properties.
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
@@ -31,7 +28,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
-		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
 	}
 
 	public class Behaviour : Component

@@ -36,10 +36,7 @@ namespace UnityEngine
 		// Unity 4 shortcut properties.
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType)
@@ -97,7 +94,6 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the method on every script of this (active) object; a missing receiver is not reported.</summary>
-		public void SendMessage(string methodName) { Send(methodName, null, false); }
 		public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
 		void Send(string methodName, object value, bool withArg)
 		{

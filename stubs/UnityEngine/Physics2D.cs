@@ -59,18 +59,16 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Pulls its body's anchor toward connectedAnchor (a world point: no connected body) so that they
+	/// Pulls its body's origin toward connectedAnchor (a world point: no connected body) so that they
 	/// are distance apart, as a damped spring of the given frequency (Hz) and damping ratio.
 	/// </summary>
 	public sealed class SpringJoint2D : Joint2D
 	{
-		Vector2 m_Anchor;
 		Vector2 m_ConnectedAnchor;
 		float m_Distance = 1f;
 		float m_Frequency = 10f;
 		float m_DampingRatio;
 
-		public Vector2 anchor { get { return m_Anchor; } set { m_Anchor = value; } }
 		public Vector2 connectedAnchor { get { return m_ConnectedAnchor; } set { m_ConnectedAnchor = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 		public float frequency { get { return m_Frequency; } set { m_Frequency = value; } }
@@ -78,7 +76,7 @@ namespace UnityEngine
 
 		internal Vector2 Force(Rigidbody2D body)
 		{
-			Vector2 d = (Vector2)WorldBox.Point(transform, m_Anchor) - m_ConnectedAnchor;
+			Vector2 d = (Vector2)WorldBox.Point(transform, Vector2.zero) - m_ConnectedAnchor;
 			float length = d.magnitude;
 			if (length < 1e-6f) return Vector2.zero;
 			Vector2 n = d / length;

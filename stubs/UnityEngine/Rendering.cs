@@ -60,27 +60,8 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		Mesh m_Mesh;
-		[System.NonSerialized] bool m_OwnsMesh;
 
-		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; m_OwnsMesh = false; } }
-
-		/// <summary>As in Unity, reading this first makes a copy of the shared mesh that this filter owns.</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (!m_OwnsMesh && m_Mesh != null)
-				{
-					Mesh copy = new Mesh();
-					copy.bounds = m_Mesh.bounds;
-					copy.name = m_Mesh.name + " Instance";
-					m_Mesh = copy;
-					m_OwnsMesh = true;
-				}
-				return m_Mesh;
-			}
-			set { m_Mesh = value; m_OwnsMesh = true; }
-		}
+		public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
 	}
 
 	/// <summary>Local boxes to world axis-aligned boxes through a transform and its parents.</summary>
@@ -218,11 +199,9 @@ namespace UnityEngine
 	{
 		Texture m_Texture;
 		Rect m_PixelInset;
-		Color m_Color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 
 		public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
 		public Rect pixelInset { get { return m_PixelInset; } set { m_PixelInset = value; } }
-		public Color color { get { return m_Color; } set { m_Color = value; } }
 	}
 
 	public struct LayerMask

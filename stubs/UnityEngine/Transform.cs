@@ -33,7 +33,6 @@ namespace UnityEngine
 				if (wasActive != gameObject.activeInHierarchy) EngineHost.Refresh(gameObject);
 			}
 		}
-		public Transform root { get { return parentT == null ? this : parentT.root; } }
 		public Transform GetChild(int index) { return children[index]; }
 
 		/// <summary>A child by name, or a path "a/b" down the tree; inactive children are found too.</summary>

@@ -3,17 +3,15 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public sealed class WWW : IDisposable
+	public sealed class WWW
 	{
 		static readonly HttpClient s_Client = new HttpClient();
 
 		readonly string m_Url;
-		readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
 		volatile bool m_Done;
 		byte[] m_Bytes;
 		string m_Error;
@@ -29,7 +27,7 @@ namespace UnityEngine
 		{
 			try
 			{
-				HttpResponseMessage response = s_Client.GetAsync(m_Url, m_Cancel.Token).Result;
+				HttpResponseMessage response = s_Client.GetAsync(m_Url).Result;
 				m_Bytes = response.Content.ReadAsByteArrayAsync().Result;
 				if (!response.IsSuccessStatusCode) m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
@@ -41,7 +39,6 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public string url { get { return m_Url; } }
 		public bool isDone { get { return m_Done; } }
 
 		/// <summary>Null when the request succeeded.</summary>
@@ -76,7 +73,5 @@ namespace UnityEngine
 		{
 			return s == null ? null : WebUtility.UrlEncode(s);
 		}
-
-		public void Dispose() { m_Cancel.Cancel(); }
 	}
 }
