@@ -247,4 +247,53 @@ public class GameTests2
         Assert.Equal(0, World.Count("Exception"));
         Assert.Equal(1, World.Count("Message \"SmallBoo\""));
     }
+
+    [Fact]
+    public void DebugToolsForceTheVictimPrintTheMessageTableAndWalk()
+    {
+        World.EnterGame("LivingRoom");
+        World.InOrder("Level \"Base\" placed", "=== Messenger event table: ", "\"Spawn\" (GameObject): GhostContainer.UpdateScareArea on Ghost");
+        Player.Click(50, 38);                            // the current-victim button twice: the third name
+        Player.Click(50, 38);
+        Player.Drag(666, 576, 963, 307, 0.5f);           // out to the hallway and back in: the spawner chooses again
+        float walkerX = At("Walker").x;
+        Player.Wait(4);
+        Assert.Equal(walkerX + 0.4f, At("Walker").x, 3);  // 0.1 a second to the right
+        Player.Drag(214, 499, 61, 307, 0.5f);
+        Player.Wait(8);
+        Assert.Equal(1, World.Count("victim start: teenager"));
+    }
+
+    [Fact]
+    public void VictimChasedThreeTimesLeavesForGoodAndTheDebugNextVictimComes()
+    {
+        World.EnterGame("LivingRoom");
+        for (int i = 0; i < 3; i++) Player.Click(150, 38);           // the next-victim button: woman, teenager, twins
+        Player.Wait(12);                                             // the woman comes in
+        void DragGhost(float x, float y)
+        {
+            Vector3 ghost = At("Ghost");
+            Player.Drag(512 + 192 * ghost.x, 384 + 192 * ghost.y, 512 + 192 * x, 384 + 192 * y, 0.5f);
+        }
+        void Chase(string hideIn, string door, string hallwayDoor)
+        {
+            DragGhost(At(hideIn).x, At(hideIn).y);                   // hide, then a big boo: she flees to her door
+            Player.Wait(0.5f);
+            Player.Tap(936, 88);
+            Player.Wait(4);
+            DragGhost(At(door).x, 0);                                // followed into the hallway, she runs its path ...
+            Player.Wait(4.5f);
+            DragGhost(At(hallwayDoor).x, 0);                         // ... and on into a room without path points
+            Player.Wait(1.3f);
+            DragGhost(At("Ghost").x, 0.6f);                          // up, above her flashlight
+            Player.Wait(0.3f);
+        }
+        Chase("Clock", "LivingRoom.Right", "HallwayNorth.Right");    // into the Kitchen
+        Chase("Cupboard", "Kitchen.Left", "HallwayNorth.Left");      // into the LivingRoom
+        Chase("Clock", "LivingRoom.Right", "HallwayNorth.Right");    // into the Kitchen: the third time she runs out
+        Player.Wait(5);
+        World.InOrder("victim start: woman", "Level \"Kitchen\" placed", "Level \"LivingRoom\" placed",
+            "Level \"Kitchen\" placed", "Message \"Spawn\"", "victim start: twins");
+        Assert.Equal(2, World.Count("victim start:"));
+    }
 }

@@ -6,6 +6,31 @@ using Xunit;
 public class MenuTests
 {
     [Fact]
+    public void TitleIntroPlaysTheGhostThenSlidesInTheMenuFadesInTheMusicAndTheChaseMovesOn()
+    {
+        World.Start();
+        Transform ghost = GameObject.Find("IntroGhost").transform, victim = GameObject.Find("IntroVictim").transform;
+        AudioSource music = GameObject.Find("MenuMusic").audio;
+        Player.Wait(0.5f);
+        Assert.Equal("GhostIntro_Intro", World.Playing(ghost));
+        Player.Wait(1.75f);
+        World.InOrder("Message \"For Parents Fade In\"", "Message \"Show Cross Promo\"", "Message \"Music Start\" (0.25)");
+        Assert.True(music.isPlaying && music.volume < 1f);           // fading in
+        Player.Wait(2);
+        Assert.Equal(1f, music.volume);
+        Assert.Equal(0f, GameObject.Find("Logo").transform.position.x);
+        Assert.Equal(0f, GameObject.Find("PlayButton").transform.position.x);
+        string firstVictim = World.Playing(victim).Split('_')[0];
+        Player.Wait(10);
+        Assert.NotEqual(firstVictim, World.Playing(victim).Split('_')[0]);
+
+        World.Start();
+        PlayerPrefs.SetInt("music_enabled", 0);
+        Player.Wait(4);
+        Assert.False(GameObject.Find("MenuMusic").audio.isPlaying);
+    }
+
+    [Fact]
     public void PlayButtonLoadsBaseAndTheStartRoomOnce()
     {
         World.EnterGame();
