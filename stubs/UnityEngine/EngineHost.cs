@@ -202,7 +202,7 @@ namespace UnityEngine
 					sb.Append(" _Alpha=").Append(F(m.sharedMaterial.GetFloat("_Alpha")));
 				if (c is AudioSource a && a.isPlaying) sb.Append(" audio=").Append(a.clip ? a.clip.name : "?").Append("@").Append(F(a.volume));
 				if (c is GUITexture g) sb.Append(g.enabled ? " guiTexture=on" : " guiTexture=off");
-				if (c is Camera cam) { Color k = cam.backgroundColor; sb.Append(" background=(").Append(F(k.r)).Append(", ").Append(F(k.g)).Append(", ").Append(F(k.b)).Append(")"); }
+				if (c is Camera cam) sb.Append(" background=").Append(V(new Vector3(cam.backgroundColor.r, cam.backgroundColor.g, cam.backgroundColor.b)));
 				if (c is Animation legacy && legacy.isPlaying) sb.Append(" legacyAnim=").Append(legacy.clip.name);
 				string anim = AnimationName(c);
 				if (anim != null) sb.Append(" anim=").Append(anim);

@@ -94,12 +94,11 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the method on every script of this (active) object; a missing receiver is not reported.</summary>
-		public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
-		void Send(string methodName, object value, bool withArg)
+		public void SendMessage(string methodName, object value)
 		{
 			if (destroyed || !activeInHierarchy) return;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) Messages.Send(c, methodName, value, withArg);
+				if (c is MonoBehaviour && !c.destroyed) Messages.Send(c, methodName, value, true);
 		}
 
 		public static GameObject Find(string name)
