@@ -76,7 +76,7 @@ namespace UnityEngine
 
 		internal Vector2 Force(Rigidbody2D body)
 		{
-			Vector2 d = (Vector2)WorldBox.Point(transform, Vector2.zero) - m_ConnectedAnchor;
+			Vector2 d = (Vector2)transform.position - m_ConnectedAnchor;
 			float length = d.magnitude;
 			if (length < 1e-6f) return Vector2.zero;
 			Vector2 n = d / length;
