@@ -54,8 +54,7 @@ public class DecompressionHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Stops at the first missing file, so names after it are not recorded even when their files
-	/// exist.
+	/// A missing file is skipped, so names after it are still recorded when their files exist.
 	/// </summary>
 	private static void CheckDocumentsForVictims(string[] names)
 	{
@@ -71,7 +70,7 @@ public class DecompressionHandler : MonoBehaviour
 			if(!File.Exists(fileName))
 			{
 				allFound = false;
-				break;
+				continue;
 			}
 
 			if(!VictimLoadPaths.ContainsKey(names[i]))
@@ -264,6 +263,7 @@ public class DecompressionHandler : MonoBehaviour
 		
 		output.Flush();
 		output.Close();
+		input.Close();
 	}
 
 	/// <summary>

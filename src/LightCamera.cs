@@ -69,7 +69,7 @@ public class LightCamera : Container {
 		for(int i = 0; i < rends.Length; i++){
 			// Original shaders are stored for every renderer so OnPostRender can restore them by
 			// the same index.
-			shads[i] = rends[i].material.shader;
+			shads[i] = rends[i].sharedMaterial.shader;
 			if(rends[i].gameObject.layer == defaultLayer){ // Only change shaders on objects that are on the Default layer, this doesn't take into account the camera's culling mask
 				// sharedMaterial changes every object using that material, hence the restore after
 				// rendering.

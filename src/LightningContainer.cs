@@ -55,11 +55,12 @@ public class LightningContainer : Container {
 		RoomsHandler.GetCurrentRoom().LerpLightingEffect(1f, .2f);
 		yield return new WaitForSeconds(.2f);
 
-		// Each run schedules the next, so every room switch adds another running chain.
+		// Each run schedules the next; a room switch stops the running chain and starts a new one.
 		StartCoroutine(Litening());
 	}
 	
 	void StartLitening() {
+		StopAllCoroutines();
 		StartCoroutine(Litening());
 	}
 

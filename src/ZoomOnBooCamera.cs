@@ -51,9 +51,10 @@ public class ZoomOnBooCamera : Container
 
 	void UpdateCamerasAndBounds()
 	{
-		// This also halts FindMusic if it is still polling.
+		// This also halts FindMusic if it is still polling, so it is started again.
 		StopAllCoroutines();
 		StartCoroutine(FindCameras());
+		StartCoroutine(FindMusic());
 		UpdateScreenBounds();
 	}
 
@@ -279,13 +280,15 @@ public class ZoomOnBooCamera : Container
 		if (hide)
 		{
 			// Each renderer's earlier enabled state is kept, so unhiding re-enables only those
-			// that were on before.
-			rendererDictionary = new Dictionary<Renderer, bool>();
+			// that were on before. A second hide before the unhide keeps the states of the first.
+			if (rendererDictionary == null)
+				rendererDictionary = new Dictionary<Renderer, bool>();
 			GameObject[] GOs = GameObject.FindGameObjectsWithTag("HideOnScare"); // Get all GOs
 			foreach (GameObject GO in GOs) {
 				Renderer[] rends = GO.GetComponentsInChildren<Renderer>(); // Find all of their renderers including children
 				foreach (Renderer rend in rends) {
-					rendererDictionary.Add(rend, rend.enabled);
+					if (!rendererDictionary.ContainsKey(rend))
+						rendererDictionary.Add(rend, rend.enabled);
 					rend.enabled = false;  // Set them off
 				}
 			}
@@ -299,6 +302,7 @@ public class ZoomOnBooCamera : Container
 					KVP.Key.enabled = true;
 				}
 			}
+			rendererDictionary.Clear();
 		}
 	}
 

@@ -218,6 +218,23 @@ public class GameTests
         Assert.True(ghost.GetComponent<TouchInputParser>().touchBusy);
     }
 
+    [Fact]
+    public void TwoDarkeningZoomsInARowHideTheRoomOnceAndTheResetShowsItAgain()
+    {
+        World.EnterGame("LivingRoom");
+        Renderer plant = GameObject.Find("Plant").GetComponent<Renderer>();
+        Assert.Equal("Plant", plant.sharedMaterial.name);          // the light camera's shader swap made no copy
+        ZoomOnBooCamera zoom = GameObject.Find("Ghost").GetComponent<ZoomOnBooCamera>();
+        zoom.ZoomOnListen();
+        Player.Wait(0.4f);
+        Assert.False(plant.enabled);
+        zoom.ZoomOnEat();                                          // again before a reset
+        Player.Wait(0.4f);
+        zoom.Reset();
+        Player.Wait(1);
+        Assert.True(plant.enabled);
+    }
+
     // ------------------------------------------------------------------------------------------ helpers
 
     static Vector2 finger;

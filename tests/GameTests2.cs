@@ -186,6 +186,24 @@ public class GameTests2
         Assert.True(darkest < 0.05f * baseRed);          // blacked out ...
         Assert.True(brightest > 3f * baseRed);           // ... then four times as bright
         Assert.Equal(baseRed, light.backgroundColor.r, 2);
+
+        // Each switch to the room starts the flashes over: after three, one chain of flashes runs, not three.
+        LightningContainer lightning = UnityEngine.Object.FindObjectOfType<LightningContainer>();
+        lightning.minInterval = lightning.maxInterval = 1;
+        for (int i = 0; i < 3; i++)
+        {
+            RoomsHandler.SwitchRoom(RoomsHandler.GetCurrentRoom());
+            Player.Wait(0.3f);
+        }
+        int blackouts = 0;
+        bool dark = false;
+        for (float t = 0; t < 2.8f; t += EngineHost.FrameTime)
+        {
+            Player.Wait(EngineHost.FrameTime);
+            if (!dark && light.backgroundColor.r < 0.05f * baseRed) blackouts++;
+            dark = light.backgroundColor.r < 0.05f * baseRed;
+        }
+        Assert.Equal(2, blackouts);                      // 1 s apart, after 0.45 s of flashing
     }
 
     // ------------------------------------------------------------------------------------------ jobs 19 and 20 (issue 18)

@@ -41,18 +41,24 @@ public class PlatformTests
             File.WriteAllText(bundle, "kept");
         }
 
-        // Next start: the bundles there are kept; boy's is missing and a left-over archive that is not LZMA
-        // data stands in its place: the error is logged and the archive stays for the start after.
-        string boyArchive = Path.Combine(dir, "boy_bundle.7z");
-        File.Delete(Path.Combine(dir, "boy_bundle.unity3d"));
-        File.WriteAllText(boyArchive, "this is not LZMA data");
+        // Next start: the bundles there are kept; the first-listed one is missing and a left-over archive that
+        // is not LZMA data stands in its place: the error is logged and the archive stays for the start after.
+        // The bundles listed after it are still found where they are.
+        string oldmanArchive = Path.Combine(dir, "oldman_bundle.7z");
+        File.Delete(Path.Combine(dir, "oldman_bundle.unity3d"));
+        File.WriteAllText(oldmanArchive, "this is not LZMA data");
         World.Start(persistentDataPath: dir);
         Player.Wait(0.1f);
-        Assert.Equal(1, World.Count("ERROR: CompressionHandler: could not unpack " + boyArchive));
-        Assert.True(File.Exists(boyArchive));
-        Assert.False(File.Exists(Path.Combine(dir, "boy_bundle.unity3d")));
-        foreach (string victim in victims.Where(v => v != "boy"))
+        Assert.Equal(1, World.Count("ERROR: CompressionHandler: could not unpack " + oldmanArchive));
+        Assert.True(File.Exists(oldmanArchive));
+        Assert.False(File.Exists(Path.Combine(dir, "oldman_bundle.unity3d")));
+        loadPaths = DecompressionHandler.GetVictimsLoadDict();
+        Assert.False(loadPaths.ContainsKey("oldman"));
+        foreach (string victim in victims.Where(v => v != "oldman"))
+        {
             Assert.Equal("kept", File.ReadAllText(Path.Combine(dir, victim + "_bundle.unity3d")));
+            Assert.Equal(Path.Combine(dir, victim + "_bundle.unity3d"), loadPaths[victim]);
+        }
     }
 
     [Fact]

@@ -128,6 +128,9 @@ namespace IxneTro
 			foreach (MeshAnimator animator in gameObject.GetComponentsInChildren<MeshAnimator>(true)) {
 				// Paths must be unique among animators; Add throws on a repeated key.
 				MeshSetElement element = new MeshSetElement (GetKey (animator), animator);
+				// An animator on the set's own object has no path and is not one of its elements.
+				if (element.Key == null)
+					continue;
 				// Only the first animator that is active itself stays shown; all others are
 				// stopped and hidden.
 				if (first == null && element.Animator.gameObject.activeSelf) {
