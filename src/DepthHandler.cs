@@ -152,11 +152,14 @@ public class DepthHandler : LightComponentBase {
             this.CalculateCollisions(this.TouchingDepthHandlers.ToArray());
         }
         int t;
-        // Both sides of a pair are unlinked together, so the touching lists stay symmetric.
+        // Both sides of a pair are unlinked together, so the touching lists stay symmetric; neither
+        // stays behind the other.
         for (t = this.TouchingDepthHandlers.Count - 1; t > -1; t--) {
             if (this.TouchingDepthHandlers[t] == null) {
                 this.TouchingDepthHandlers.RemoveAt(t);
             } else if (!this.areaTest.Overlaps(this.TouchingDepthHandlers[t].areaTest)) {
+                this.BehindDepthHandlers.Remove(this.TouchingDepthHandlers[t]);
+                this.TouchingDepthHandlers[t].BehindDepthHandlers.Remove(this);
                 this.TouchingDepthHandlers[t].TouchingDepthHandlers.Remove(this);
                 this.TouchingDepthHandlers.Remove(this.TouchingDepthHandlers[t]);
             }
@@ -265,10 +268,8 @@ public class DepthHandler : LightComponentBase {
                     var newBottomBoundary = UnityEngine.Mathf.Min(CalculateHeight(this), CalculateHeight(this.TouchingDepthHandlers[i]) - this.collisionThickness);
                     desiredMaxY = UnityEngine.Mathf.Min(newBottomBoundary, desiredMaxY);
                 } else {
-                    minForcedDepth = UnityEngine.Mathf.Min(TouchingDepthHandlers[i].myTransform.position.z, minForcedDepth);
-                    // This subtraction repeats for each forced handler, so the margin grows with
-                    // their count.
-                    minForcedDepth -= 0.01f;
+                    // 0.01 nearer than the nearest forced handler, however many there are.
+                    minForcedDepth = UnityEngine.Mathf.Min(TouchingDepthHandlers[i].myTransform.position.z - 0.01f, minForcedDepth);
                 }
             }
         }

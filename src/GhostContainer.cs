@@ -836,6 +836,10 @@ public class GhostContainer : Container {
 	private IEnumerator PlayRandomClip(AudioSource source, AudioClip[] clips, float min, float max) {
 		if(!source.isPlaying) {
 			yield return new WaitForSeconds(Random.Range(min, max));
+			// Another move event's clip may have started meanwhile; it is not cut off.
+			if(source.isPlaying) {
+				yield break;
+			}
 			source.clip = clips[Random.Range(0, clips.Length)];
 			source.Play();
 		}
@@ -1020,17 +1024,19 @@ public class GhostContainer : Container {
 				return;
 			}
 		}
+		// A null animator (nulled by PreSwitchRoom) plays nothing and the chain goes on at once.
+		float duration = animator != null ? animator.AnimationToPlayDuration() : 0;
 		// Only the boo animations pass broadcast. This also cancels a pending hotspot hide, so a
 		// boo started within 0.3 s of GoToHotSpot keeps the ghost visible.
 		if(broadcast) {
-			Messenger.Broadcast<float>("AnimatingGhost", animator.AnimationToPlayDuration());
+			Messenger.Broadcast<float>("AnimatingGhost", duration);
 			StopCoroutine("HideRendererDelayed");
 		}
 		// Restarting "Animating" means only the newest animation's timer fires
 		// PostAnimationDelegate. Set the delegate before calling this method, because an earlier
 		// timer is discarded.
 		StopCoroutine("Animating");
-		StartCoroutine("Animating", animator.AnimationToPlayDuration());
+		StartCoroutine("Animating", duration);
 	}
 	
 	/// <summary>

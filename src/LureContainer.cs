@@ -617,7 +617,8 @@ public class LureContainer : InteractiveObjectContainer
             this.AnimateTurnOn();
             if (this.luringObject && this.interaction != LureContainer.Interaction.DANCE)
             {
-                base.StartCoroutine(this.BroadcastLureDelayed(this.nervousDelay));
+                base.StopCoroutine("BroadcastLureDelayed");
+                base.StartCoroutine("BroadcastLureDelayed", this.nervousDelay);
             }
             else if (this.interaction == LureContainer.Interaction.NERVOSITY)
             {
@@ -626,7 +627,8 @@ public class LureContainer : InteractiveObjectContainer
             }
             else if (this.interaction == LureContainer.Interaction.DANCE)
             {
-                base.StartCoroutine(this.BroadcastDanceDelayed(this.nervousDelay));
+                base.StopCoroutine("BroadcastDanceDelayed");
+                base.StartCoroutine("BroadcastDanceDelayed", this.nervousDelay);
                 this.SwitchStateDelayed(this.interactTime);
             }
             else if (this.interaction == LureContainer.Interaction.BUCKET)
@@ -651,6 +653,8 @@ public class LureContainer : InteractiveObjectContainer
             this.AnimateTurnOff();
             if (this.luringObject)
             {
+                // A lure still waiting for its delay is dropped with the object switched off.
+                base.StopCoroutine("BroadcastLureDelayed");
                 Messenger.Broadcast<Transform[]>("StopLure", this.currentInteractSpots);
             }
             if (this.interaction == LureContainer.Interaction.SIT || this.interaction == LureContainer.Interaction.SIT_PROFILE)
@@ -663,6 +667,7 @@ public class LureContainer : InteractiveObjectContainer
             }
             if (this.interaction == LureContainer.Interaction.DANCE)
             {
+                base.StopCoroutine("BroadcastDanceDelayed");
                 Messenger.Broadcast("StopDance");
             }
             if (this.nervousOnOff && this.interaction == LureContainer.Interaction.NERVOSITY)
@@ -706,7 +711,7 @@ public class LureContainer : InteractiveObjectContainer
     private void AnimateTurnOff()
     {
         this.DisableTouch();
-        if (this.stopAnimations.Length == 0)
+        if (!this.stopAnimator.HasAnimations())
         {
             this.AnimateOffState();
             return;
@@ -738,7 +743,7 @@ public class LureContainer : InteractiveObjectContainer
         {
             base.StartCoroutine(this.EnableTouchAfterSeconds(this.interruptStartTime));
         }
-        if (this.startAnimations.Length == 0)
+        if (!this.startAnimator.HasAnimations())
         {
             this.AnimateOnState();
         }

@@ -87,13 +87,14 @@ public class PathFinder : LightComponentBase {
 		if (pointB == null) 
 			Debug.LogError("No endpoint for path zomg D:");
 
-		MarkPath (pointA);
+		if (pointA != null)
+			MarkPath (pointA);
 
 		List<PathPoint> pathPoints = new List<PathPoint>(4);
 
 		// Walks back from the end point through originatorPoint and inserts at the front, so the
-		// array runs from start to end. An unreachable end gives a one-element array holding only
-		// that point.
+		// array runs from start to end. An unreachable end, or a missing start, gives a
+		// one-element array holding only that point.
 		for (PathPoint tempPoint = pointB; tempPoint != null; tempPoint = tempPoint.originatorPoint) {
 			pathPoints.Insert(0, tempPoint);
 		}

@@ -31,6 +31,11 @@ public class SetScaleFromHeight : LightComponentBase {
 	}
 
 	private void FindFloorEdge () {
+		// The object is gone: its listener goes with it.
+		if (myTransform == null) {
+			Messenger.RemoveListener("Switched Room", FindFloorEdge);
+			return;
+		}
 		if (Camera.main == null)
 			Debug.LogError("No main camera, unable to setup Scale thingy! Make sure main camera exists before calling this");
 		bottomEdge = Camera.main.ViewportToWorldPoint(Vector3.zero).y;

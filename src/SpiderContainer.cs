@@ -164,7 +164,8 @@ public class SpiderContainer : Container
         touchInputparser.touchBusy = true;
         springJoint.enabled = false;
         lineRenderer.enabled = false;
-        // Resets to default scale, overriding the pick and hold scales.
+        // Resets to default scale, overriding the pick and hold scales, also a hold scale still pending.
+        StopCoroutine("SetHoldScaleDelayed");
         scaleOnTouch.SetScale(defaultScale);
         animator.Stop(0);
         animator.Animation = pressAnimation;

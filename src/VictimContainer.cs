@@ -22,7 +22,7 @@ public class VictimContainer : Container {
         AWAY = 1,
         TOWARDS = 2,
         RIGHT = 4,
-        LEFT = 4,
+        LEFT = 8,
     }
 
     #region AnimationLoading
@@ -577,6 +577,8 @@ public class VictimContainer : Container {
                     if (newIdleAnimator != null) {
                         idleAnimator = newIdleAnimator;
                         assignedNewAnim = true;
+                        // Injected once: later passes find no key and append nothing again.
+                        loadedAnimsDict.Remove("BrushingTeeth");
                     }
                 }
             }
@@ -853,7 +855,7 @@ public class VictimContainer : Container {
             dirs |= Direction.RIGHT;
         }
         if (!string.IsNullOrEmpty(LEFT) && SetDirIndex(3, LEFT)) {
-            dirs |= Direction.RIGHT;
+            dirs |= Direction.LEFT;
         }
         if (RequireLoadDirections == RequireLoadAnims.SINGLE && dirs != 0) {
             return true;
@@ -861,10 +863,10 @@ public class VictimContainer : Container {
         if (RequireLoadDirections == RequireLoadAnims.VERTICAL && (dirs & Direction.AWAY) == Direction.AWAY && (dirs & Direction.TOWARDS) == Direction.TOWARDS) {
             return true;
         }
-        if (RequireLoadDirections == RequireLoadAnims.HORIZONTAL && (dirs & Direction.RIGHT) == Direction.RIGHT && (dirs & Direction.RIGHT) == Direction.RIGHT) {
+        if (RequireLoadDirections == RequireLoadAnims.HORIZONTAL && (dirs & Direction.RIGHT) == Direction.RIGHT && (dirs & Direction.LEFT) == Direction.LEFT) {
             return true;
         }
-        if (RequireLoadDirections == RequireLoadAnims.ALL && (dirs & Direction.AWAY) == Direction.AWAY && (dirs & Direction.TOWARDS) == Direction.TOWARDS && (dirs & Direction.RIGHT) == Direction.RIGHT && (dirs & Direction.RIGHT) == Direction.RIGHT) {
+        if (RequireLoadDirections == RequireLoadAnims.ALL && (dirs & Direction.AWAY) == Direction.AWAY && (dirs & Direction.TOWARDS) == Direction.TOWARDS && (dirs & Direction.RIGHT) == Direction.RIGHT && (dirs & Direction.LEFT) == Direction.LEFT) {
             return true;
         }
 
@@ -2021,8 +2023,9 @@ public class VictimContainer : Container {
         state = VictimState.DEFAULT;
         PostAnimationDelegate = CheckResourceLoadingFinishedThenLure;
         if (!RoomsHandler.isLowMemoryDevice && nervous) {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("IdleNervousLoop",
-                StartAnimationCoroutine, nervousIdleAnimator, -1, false));
+            // The animator is read once loaded, not when asked for: the loader builds it.
+            StartCoroutine(LoadAnimationsQueueMethod("IdleNervousLoop",
+                () => StartAnimationCoroutine(nervousIdleAnimator), false));
         } else {
             StartAnimationCoroutine(idleAnimator);
         }
@@ -2225,7 +2228,7 @@ public class VictimContainer : Container {
 
     void GetNervous(Transform scareSource, InteractiveObjectContainer.ScareLevel scareLevel) {
         // A medium scare that is already playing is not interrupted.
-        if (activeAnimator == mediumScareAnimator) {
+        if (mediumScareAnimator != null && activeAnimator == mediumScareAnimator) {
             return;
         }
         Messenger.Broadcast("WakeUp");

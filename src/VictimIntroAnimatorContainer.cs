@@ -222,6 +222,8 @@ public class VictimIntroAnimatorContainer : Container
 
 		if (!hasAnimatedOldmanLeft)
 		{
+			// Set before the run too, so play pressed during it does not start the leg again.
+			hasAnimatedOldmanLeft = true;
 			if (oldManRunLeftAnimator != null)
 			{
 				oldManRunLeftAnimator.Animate(0);
@@ -229,8 +231,7 @@ public class VictimIntroAnimatorContainer : Container
 			yield return StartCoroutine(Move(oldManRunLeftTime, oldManRunLeftSpeed, Vector3.left, 0.15f, 4));
 		}
 		
-		// Set after the run so the run-right leg starts only once this leg has finished or been
-		// skipped.
+		// The run-right leg starts only once this leg has finished or been skipped.
 		hasAnimatedOldmanLeft =  true;
 		if (!hasPressedPlay)
 			StartCoroutine(OldManRunRightBig());

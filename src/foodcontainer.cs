@@ -131,8 +131,10 @@ public class FoodContainer : Container
             }
         }
 
-        // Neither eater was reached, so physics is restored and the item drops at its normal size.
+        // Neither eater was reached, so physics is restored and the item drops at its normal size;
+        // a hold scale still pending from the pick is dropped.
         AddRigidBody();
+        StopCoroutine("SetHoldScaleDelayed");
         scaleOnTouch.SetScale(defaultScale);
         movementComponent.OnDestinationKindOfReached = null;
     }

@@ -114,6 +114,11 @@ public class GameTests
         Player.Wait(6);
         Transform victim = UnityEngine.Object.FindObjectOfType<VictimContainer>().transform;
         Transform spot = GameObject.Find("SofaSpot1").transform;
+        Player.Tap(531, 182);                                      // the sofa on, and off before it lures
+        Player.Wait(0.42f);
+        Player.Tap(531, 182);
+        Player.Wait(1);
+        Assert.Equal(0, World.Count("Message \"Lure\""));
         Player.Tap(531, 182);                                      // the sofa
         Assert.True(WaitUntil(() => World.Count("Message \"StartSitInteract\"") == 1, 15));
         Assert.Equal(1, World.Count("Message \"Lure\" (Sofa"));

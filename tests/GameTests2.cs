@@ -32,6 +32,10 @@ public class GameTests2
     {
         World.EnterGame("LivingRoom");
         Player.Wait(10);                                 // a victim comes in
+        Player.Drag(147, 29, 200, 300, 0.1f);            // a plum let go at once, in the air: it drops at its own size
+        Transform dropped = GameObject.Find("Plum(Clone)").transform;
+        Player.Wait(0.4f);
+        Assert.Equal(1f, dropped.localScale.x, 2);
         Player.Drag(147, 29, 666, 576, 1.5f);            // a plum from the bowl onto the ghost
         Player.Wait(0.2f);
         World.InOrder("Message \"OpenMouth\"", "Message \"StartEatingProcess\"", "Message \"EatIt\" (PLUM)", "Message \"OmNomNom\"");

@@ -153,6 +153,27 @@ public class RuleTests
     }
 
     [Fact]
+    public void DepthHandlerForgetsBeingBehindWhatItNoLongerTouches()
+    {
+        Fresh();
+        SceneKit.Camera("Main Camera", new Vector3(0, 0, -3), 2f);
+        DepthHandler Handler(string name, float x, float? forcedDepth)
+        {
+            CBArea area = SceneKit.Box(SceneKit.Obj(name, new Vector3(x, 0, 0)), "DepthArea", new Vector2(-0.5f, -0.5f), Vector2.one);
+            return forcedDepth == null ? new DepthHandler(area.transform, area, false, false)
+                : new DepthHandler(area.transform, area, false, 0.05f, null, false, forcedDepth.Value, false);
+        }
+        DepthHandler ghost = Handler("Ghost", 0.3f, null), vase = Handler("Vase", 0, -1.8f), chair = Handler("Chair", 0.5f, -1.8f);
+
+        ghost.DepthCollide(ghost.myTransform.position);         // behind both: they are forced nearer the camera
+        Assert.True(ghost.IsDepthAreaBehindOther(vase) && ghost.IsDepthAreaBehindOther(chair));
+        ghost.myTransform.position = new Vector3(1.2f, 0, 0);   // off the vase, still on the chair
+        ghost.DepthCollide(ghost.myTransform.position);
+        Assert.False(ghost.IsDepthAreaBehindOther(vase));
+        Assert.True(ghost.IsDepthAreaBehindOther(chair));
+    }
+
+    [Fact]
     public void AnimateQueuedPlaysTheVariantsInTurnWithTheirLights()
     {
         Fresh();
