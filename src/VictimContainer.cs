@@ -2092,9 +2092,9 @@ public class VictimContainer : Container {
         InactivateLight(inactivateLight);
         StopMoving();
         if (lowInteraction) {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitchLow", StartAnimationCoroutine, lightSwitchLowAnimator, -1));
+            StartCoroutine(LoadAnimationsQueueMethod("LightSwitchLow", () => StartAnimationCoroutine(lightSwitchLowAnimator)));
         } else {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("LightSwitch", StartAnimationCoroutine, lightSwitchAnimator, -1));
+            StartCoroutine(LoadAnimationsQueueMethod("LightSwitch", () => StartAnimationCoroutine(lightSwitchAnimator)));
         }
         ShiftLightDepth(true);
     }
@@ -2128,7 +2128,7 @@ public class VictimContainer : Container {
         Vector3 rockOffset = myTransform.position;
         rockOffset.y += rockingHorseOffset;
         myTransform.position = rockOffset;
-        StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("RockingHorse", StartAnimationCoroutine, rockingHorseAnimator, -1));
+        StartCoroutine(LoadAnimationsQueueMethod("RockingHorse", () => StartAnimationCoroutine(rockingHorseAnimator)));
         return true;
     }
 
@@ -2663,9 +2663,9 @@ public class VictimContainer : Container {
         PostAnimationDelegate = AnimateSittingIdle;
         touchInputParser.SetTouchArea(sitNormalArea);
         if (!RoomsHandler.isLowMemoryDevice && nervous) {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("SittingIdleNervous", StartAnimationCoroutine, sittingIdleNervousAnimator, -1, false));
+            StartCoroutine(LoadAnimationsQueueMethod("SittingIdleNervous", () => StartAnimationCoroutine(sittingIdleNervousAnimator), false));
         } else {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("SittingIdle", StartAnimationCoroutine, sittingIdleAnimator, -1, false));
+            StartCoroutine(LoadAnimationsQueueMethod("SittingIdle", () => StartAnimationCoroutine(sittingIdleAnimator), false));
         }
     }
 
@@ -2674,9 +2674,9 @@ public class VictimContainer : Container {
         PostAnimationDelegate = AnimateSittingSideIdle;
         touchInputParser.SetTouchArea(sitSideArea);
         if (!RoomsHandler.isLowMemoryDevice && nervous) {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("SittingIdleProfileNervousLeft", StartAnimationCoroutine, sittingIdleSideNervousAnimator, -1, false));
+            StartCoroutine(LoadAnimationsQueueMethod("SittingIdleProfileNervousLeft", () => StartAnimationCoroutine(sittingIdleSideNervousAnimator), false));
         } else {
-            StartCoroutine(LoadAnimationsQueueMethod<LightAnimationComponent, float>("SittingIdleProfileLeft", StartAnimationCoroutine, sittingIdleSideAnimator, -1, false));
+            StartCoroutine(LoadAnimationsQueueMethod("SittingIdleProfileLeft", () => StartAnimationCoroutine(sittingIdleSideAnimator), false));
         }
     }
 
