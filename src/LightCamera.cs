@@ -80,8 +80,9 @@ public class LightCamera : Container {
 	}
 
 	void OnPostRender() {
-		// Reset shaders after Rendering
-		for(int i = 0; i < rends.Length; i++){
+		// Reset shaders after Rendering, last first, so a material shared by several renderers gets
+		// back the shader its first renderer stored, not the replacement a later one saw.
+		for(int i = rends.Length - 1; i >= 0; i--){
 			if(rends[i].gameObject.layer == defaultLayer){
 				rends[i].sharedMaterial.shader = shads[i];
 			}

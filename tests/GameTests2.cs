@@ -41,6 +41,7 @@ public class GameTests2
         World.InOrder("Message \"OpenMouth\"", "Message \"StartEatingProcess\"", "Message \"EatIt\" (PLUM)", "Message \"OmNomNom\"");
         Assert.Equal("Ghost_EatPlum", World.Playing(GameObject.Find("Ghost").transform));
         Assert.Null(GameObject.Find("Plum(Clone)"));
+        Assert.Equal("Unlit/Transparent", GamePrefabs.Plum.GetComponentInChildren<Renderer>().sharedMaterial.shader.name);  // two plums shared it
 
         Player.Wait(4);
         Player.Drag(666, 576, 493, 518, 1);              // hide in the clock
