@@ -659,6 +659,8 @@ public class LureContainer : InteractiveObjectContainer
             }
             if (this.interaction == LureContainer.Interaction.SIT || this.interaction == LureContainer.Interaction.SIT_PROFILE)
             {
+                // A timed rise still waiting is dropped with the object switched off.
+                base.StopCoroutine("RiseAfterSecondsCoroutine");
                 if (this.victimInteractingOnMe == InteractiveObjectContainer.InteractType.SIT)
                 {
                     Messenger.Broadcast<bool>("Rise", this.sitFromSide);

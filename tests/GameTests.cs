@@ -125,6 +125,12 @@ public class GameTests
         Assert.Equal((Vector2)spot.position, (Vector2)victim.position);   // "Reached" the exact spot
         Player.Wait(1.5f);
         Assert.Equal(VictimMetaData.currentVictim + "_SittingIdle", World.Playing(victim));
+        Player.Tap(531, 182);                                      // off, the victim rises; on again before its 6 s
+        Player.Wait(1);
+        Player.Tap(531, 182);
+        Assert.True(WaitUntil(() => World.Count("Message \"StartSitInteract\"") == 2, 15));
+        Player.Wait(4);                                            // past the first sit's 6 s, not the second's
+        Assert.Equal(1, World.Count("Message \"Rise\""));         // the first sit's timed rise was dropped
     }
 
     // ------------------------------------------------------------------------------------------ issue 14
