@@ -165,6 +165,9 @@ public class GhostContainer : Container {
 				if(child.name.Contains("ChiliFloatParticles") || child.name.Contains("Soap"))
                	Destroy(child.gameObject);
            }
+			// The destroyed particles are dropped too, so eating soda or chili finds none to turn on or off.
+			chiliFloatParticles = new ParticleSystem[0];
+			soapFloatParticles = new ParticleSystem[0];
 			Resources.UnloadUnusedAssets();
 		}
 		if(ghostAnimInstance == null) {
@@ -621,6 +624,9 @@ public class GhostContainer : Container {
 	
 	private void ForceReleaseGhost(VirtualTouch.VTouch ignore, bool ignoreAgain) {
 		Messenger.Broadcast("GhostForceReleased");
+		// Back to its normal size as on a release, also over a hold scale still pending.
+		StopCoroutine("SetHoldScaleDelayed");
+		scaleOnTouch.SetScale(defaultScale);
 	}
 	
 	/// <summary>
@@ -705,6 +711,8 @@ public class GhostContainer : Container {
 	/// </summary>
 	private void Listen() {
 		listening = true;
+		// A boo this cuts short never reaches its own end, which would clear isBooing.
+		isBooing = false;
 		touchInputParser.ForceRelease();
 		MoveSmoothToPos(myTransform.position, moveSpeed);
 		showGhost.Show(GetComponentsInChildren<Renderer>());

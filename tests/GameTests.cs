@@ -162,10 +162,13 @@ public class GameTests
     public void AVisibleGhostInTheVictimsLightIsSpottedThenFlees()
     {
         World.EnterGame("LivingRoom");
-        Player.Wait(14.5f);                                        // the victim idles by the spawner (-0.5)
         Transform ghost = GameObject.Find("Ghost").transform;
+        Player.Wait(1.5f);
+        Player.Tap(936, 88);                                       // a boo that the listen cuts short
+        Player.Wait(13);                                           // the victim idles by the spawner (-0.5)
         Transform victim = UnityEngine.Object.FindObjectOfType<VictimContainer>().transform;
-        Player.Drag(666, 576, 627, 326, 0.6f);                     // into its light, right of it
+        Vector3 ghostScale = ghost.localScale;
+        Player.Drag(Screen(ghost).x, Screen(ghost).y, 627, 326, 0.6f);     // into its light, right of it
         Assert.Equal(1, World.Count("Message \"Ghost Spotted\""));
         Assert.Equal(1, World.Count("Message \"SpotPosition\" (GreetRight"));
         Assert.Equal("Ghost_Spotted", World.Playing(ghost));
@@ -173,11 +176,12 @@ public class GameTests
         Player.Drag(Screen(ghost).x, Screen(ghost).y, 300, 500, 0.3f);     // locked meanwhile
         Assert.Equal(0, World.Count("Message \"ReleaseGhost\""));
         Player.Tap(936, 88);                                       // so is the boo button
-        Assert.Equal(0, World.Count("Message \"BooButtonPressed\""));
+        Assert.Equal(1, World.Count("Message \"BooButtonPressed\""));  // the cut boo's only
         Assert.InRange(LargestCameraStep(1.2f), 0.01f, 0.2f);        // zooms between them and eases back
         Assert.Equal(new Vector3(0, 0, -3), Camera.main.transform.position);
         Assert.True(WaitUntil(() => World.Count("Message \"AfterSpotted\"") == 1, 5));
         Assert.True(ghost.position.y > 0.5f);                      // fled up out of the light
+        Assert.Equal(ghostScale.x, ghost.localScale.x, 2);         // let go by force, at its own size again
         Player.Drag(Screen(ghost).x, Screen(ghost).y, 300, 500, 0.4f);     // free again
         Assert.Equal(1, World.Count("Message \"ReleaseGhost\""));
     }
