@@ -2053,7 +2053,8 @@ public class VictimContainer : Container {
     }
 
     void AnimateHallwayPanting() {
-        if (distanceToGhost < 2) {
+        // A low-memory device never loads "Breathing", so its victim runs on, as at the spawner.
+        if (distanceToGhost < 2 || RoomsHandler.isLowMemoryDevice) {
             run.SetPanting(false);
             return;
         }

@@ -80,21 +80,27 @@ public class GameTests2
     [Fact]
     public void VictimFollowedIntoTheHallwayRunsItsPathPantingAndEntersTheNextRoom()
     {
-        World.EnterGame("LivingRoom");
-        Player.Wait(10);
-        Player.Drag(666, 576, 493, 518, 1);              // hide in the clock
-        Player.Wait(0.5f);
-        Player.Tap(936, 88);                             // big boo: the victim flees right
-        Player.Wait(3.2f);
-        Player.Drag(512, 518, 963, 307, 0.5f);           // follow it through the door
-
-        List<(float x, string anim)> route = new();
-        for (float t = 0; t < 4.5f; t += EngineHost.FrameTime)
+        List<(float x, string anim)> FollowIntoTheHallway(int systemMemorySize)
         {
-            Player.Wait(EngineHost.FrameTime);
-            if (RoomsHandler.CurrentRoomName() == "HallwayNorth" && GameObject.Find("Victim(Clone)") != null)
-                route.Add((At("Victim(Clone)").x, World.Playing(GameObject.Find("Victim(Clone)").transform)));
+            World.EnterGame("LivingRoom", systemMemorySize);
+            Player.Wait(10);
+            Player.Drag(666, 576, 493, 518, 1);          // hide in the clock
+            Player.Wait(0.5f);
+            Player.Tap(936, 88);                         // big boo: the victim flees right
+            Player.Wait(3.2f);
+            Player.Drag(512, 518, 963, 307, 0.5f);       // follow it through the door
+
+            List<(float x, string anim)> followed = new();
+            for (float t = 0; t < 4.5f; t += EngineHost.FrameTime)
+            {
+                Player.Wait(EngineHost.FrameTime);
+                if (RoomsHandler.CurrentRoomName() == "HallwayNorth" && GameObject.Find("Victim(Clone)") != null)
+                    followed.Add((At("Victim(Clone)").x, World.Playing(GameObject.Find("Victim(Clone)").transform)));
+            }
+            return followed;
         }
+
+        List<(float x, string anim)> route = FollowIntoTheHallway(1024);
         Assert.True(route[0].x < At("PathPointMiddle").x);                              // in from the left door
         Assert.Contains(route, r => r.anim.EndsWith("_Breathing") && Mathf.Abs(r.x - At("PathPointMiddle").x) < 0.1f);
         Assert.Equal(At("PathPointRight").x, route[route.Count - 1].x, 2);             // out at the right door
@@ -104,6 +110,9 @@ public class GameTests2
         Assert.Equal("Kitchen", RoomsHandler.CurrentRoomName());
         Assert.Equal(At("Spawner").x, At("Victim(Clone)").x, 2);
         Assert.EndsWith("_Breathing", World.Playing(GameObject.Find("Victim(Clone)").transform));
+
+        route = FollowIntoTheHallway(256);               // a low-memory device loads no breathing: the victim runs on
+        Assert.Equal(At("PathPointRight").x, route[route.Count - 1].x, 2);
     }
 
     // ------------------------------------------------------------------------------------------ job 18 (issue 17)

@@ -19,9 +19,10 @@ public static class World
     public static string Log => log.ToString();
 
     /// <summary>A fresh world: the engine and the game's static state back to their start, then the scene placed.</summary>
-    public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null, string startRoom = null)
+    public static void Start(string firstScene = Host.FirstScene, string persistentDataPath = null, string startRoom = null, int systemMemorySize = 1024)
     {
         Reset();
+        EngineHost.SystemMemorySize = systemMemorySize;
         if (startRoom != null) RoomsHandler.StartRoom = startRoom;
         Host.Setup(persistentDataPath);
         EngineHost.LoadFirstScene(firstScene);
@@ -57,9 +58,9 @@ public static class World
 
     /// <summary>From the title screen into the game as a player gets there: the play button, then Base and the
     /// start room (the Attic unless another is given).</summary>
-    public static void EnterGame(string startRoom = null)
+    public static void EnterGame(string startRoom = null, int systemMemorySize = 1024)
     {
-        Start(startRoom: startRoom);
+        Start(startRoom: startRoom, systemMemorySize: systemMemorySize);
         Player.Wait(6);
         Player.Tap(512, 173);
         Player.Wait(4);
