@@ -98,7 +98,7 @@ public class PlatformTests
         Assert.Contains("/button.png", service.Requests);
         GameObject shown = GameObject.Find("HomeScreenButtonObject");
         Assert.True(shown.guiTexture.enabled);
-        Assert.Equal(new Rect(16, 16, 64, 64), shown.GetComponent<TBHomeScreenButtonBehaviour>().TargetRect);
+        Assert.Equal(new Rect(16, 16, HomeScreenService.ImageSize, HomeScreenService.ImageSize), shown.GetComponent<TBHomeScreenButtonBehaviour>().TargetRect);
 
         Player.Tap(48, 48);   // inside the 64 x 64 image at 16, 16 from the bottom left
         Assert.Equal(1, EngineHost.Calls.Count(c => c.Contains("TelvelixBrowser.OpenURL(") &&
@@ -119,7 +119,7 @@ public class PlatformTests
         Player.Wait(0.1f);
         ShowHomeScreenButton(service);
         Assert.Equal(2, World.Count("@@@ REQUEST: "));
-        Assert.Equal(new Rect(16, 16, 64, 64), GameObject.Find("HomeScreenButtonObject").GetComponent<TBHomeScreenButtonBehaviour>().TargetRect);
+        Assert.Equal(new Rect(16, 16, HomeScreenService.ImageSize, HomeScreenService.ImageSize), GameObject.Find("HomeScreenButtonObject").GetComponent<TBHomeScreenButtonBehaviour>().TargetRect);
     }
 
     /// <summary>As an app that wants the button places it (example/HomeScreenExample.cs), then frames run.</summary>

@@ -1,4 +1,4 @@
-// The rules the jobs rest on, each on a small setup placed as a scene would place it, on a fresh engine.
+// The rules the game rests on, each on a small setup placed as a scene would place it, on a fresh engine.
 using System.Collections.Generic;
 using System.Linq;
 using Example;

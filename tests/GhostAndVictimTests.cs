@@ -1,4 +1,4 @@
-// Issues 11-14 as a player meets them: the Attic's lamp, dragging and hiding the ghost, a victim's arrival and a
+// The game as a player meets it: the Attic's lamp, dragging and hiding the ghost, a victim's arrival and a
 // lure, the boo and being spotted. Screen pixel (512 + 192 x, 384 + 192 y) is world point (x, y) in a room.
 using System;
 using Example;
@@ -6,9 +6,9 @@ using IxneTro;
 using UnityEngine;
 using Xunit;
 
-public class GameTests
+public class GhostAndVictimTests
 {
-    // ------------------------------------------------------------------------------------------ issue 11
+    // ------------------------------------------------------------------------------------------ the Attic's lamp
 
     [Fact]
     public void LampTapLightsTheAtticAndFreesTheGhost()
@@ -34,7 +34,7 @@ public class GameTests
         Assert.Equal(1, World.Count("Message \"ReleaseGhost\""));
     }
 
-    // ------------------------------------------------------------------------------------------ issue 12
+    // ------------------------------------------------------------------------------------------ dragging and hiding the ghost
 
     [Fact]
     public void DraggedGhostFollowsTheFingerScalesTiltsAndFlies()
@@ -87,7 +87,7 @@ public class GameTests
         Assert.Equal("Clock_Reset", World.Playing(clock));
     }
 
-    // ------------------------------------------------------------------------------------------ issue 13
+    // ------------------------------------------------------------------------------------------ a victim's arrival and a lure
 
     [Fact]
     public void AVictimArrivesOnceTheGhostHasListened()
@@ -133,7 +133,7 @@ public class GameTests
         Assert.Equal(1, World.Count("Message \"Rise\""));         // the first sit's timed rise was dropped
     }
 
-    // ------------------------------------------------------------------------------------------ issue 14
+    // ------------------------------------------------------------------------------------------ the boo and being spotted
 
     [Fact]
     public void HiddenBigBooMakesTheVictimRunOut()

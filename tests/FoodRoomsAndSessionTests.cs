@@ -1,5 +1,5 @@
-// Jobs 16-20 through the host example (issues 15-18): feeding the ghost, doors and the victim's hallway route,
-// spider, snake and lightning, the session end and the reset button.
+// Through the host example: feeding the ghost, doors and the victim's hallway route, spider, snake and lightning,
+// the session end, the reset button and the debug tools.
 using System;
 using System.Collections.Generic;
 using Example;
@@ -7,7 +7,7 @@ using IxneTro;
 using UnityEngine;
 using Xunit;
 
-public class GameTests2
+public class FoodRoomsAndSessionTests
 {
     // ------------------------------------------------------------------------------------------ helpers
 
@@ -25,7 +25,7 @@ public class GameTests2
 
     static Vector3 At(string objectName) => GameObject.Find(objectName).transform.position;
 
-    // ------------------------------------------------------------------------------------------ job 16 (issue 15)
+    // ------------------------------------------------------------------------------------------ feeding the ghost
 
     [Fact]
     public void FoodReleasedOnTheGhostIsEatenAndBecomesItsNextBigBoo()
@@ -53,7 +53,7 @@ public class GameTests2
         Assert.Equal("Ghost_PlumBoo", World.Playing(GameObject.Find("Ghost").transform));
     }
 
-    // ------------------------------------------------------------------------------------------ job 17 (issue 16)
+    // ------------------------------------------------------------------------------------------ doors and the hallway route
 
     [Fact]
     public void GhostReleasedOnADoorGoesThroughToTheTargetRoom()
@@ -115,7 +115,7 @@ public class GameTests2
         Assert.Equal(At("PathPointRight").x, route[route.Count - 1].x, 2);
     }
 
-    // ------------------------------------------------------------------------------------------ job 18 (issue 17)
+    // ------------------------------------------------------------------------------------------ spider, snake and lightning
 
     [Fact]
     public void SpiderDropsInAfterARoomSwitchAndAReleaseCutsItsRope()
@@ -220,7 +220,7 @@ public class GameTests2
         Assert.Equal(2, blackouts);                      // 1 s apart, after 0.45 s of flashing
     }
 
-    // ------------------------------------------------------------------------------------------ jobs 19 and 20 (issue 18)
+    // ------------------------------------------------------------------------------------------ the session end, the reset and the debug tools
 
     [Fact]
     public void LastVictimGoneEndsTheSessionInTheNextNormalRoom()
