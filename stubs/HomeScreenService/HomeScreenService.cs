@@ -1,6 +1,6 @@
 // Stand-in for the home-screen button service (an ad-like web service that tells an app which button to show
-// and serves its image): a small HTTP server on 127.0.0.1. Plain .NET, compiled by the example and the tests,
-// not by the game. GET <BaseURL>?bundleId=...&platform=... answers the configuration JSON that
+// and serves its image): a small HTTP server on 127.0.0.1. Plain .NET, compiled into the example (which the tests
+// use), not into the game. GET <BaseURL>?bundleId=...&platform=... answers the configuration JSON that
 // TBHomeScreenButton.ParseResponse reads; GET <root>/button.png answers the 64 x 64 PNG kept beside this file.
 using System;
 using System.Collections.Generic;

@@ -7,9 +7,9 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName { get; internal set; } = "";
 
-		/// <summary>Carried out in step 7 of this frame: every object not kept by DontDestroyOnLoad goes, then the scene is placed.</summary>
+		/// <summary>Carried out after this frame's Update coroutines: every object not kept by DontDestroyOnLoad goes, then the scene is placed.</summary>
 		public static void LoadLevel(string name) { EngineHost.RequestLoad(name, false); }
-		/// <summary>The scene is placed in step 7 of the next frame; the operation is done then.</summary>
+		/// <summary>The scene is placed after the next frame's Update coroutines; the operation is done then.</summary>
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineHost.RequestLoad(levelName, true); }
 
 		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }

@@ -66,7 +66,7 @@ namespace UnityEngine
 
 		internal static void Clear() { running.Clear(); }
 
-		/// <summary>Step 6 (endOfFrame false) or step 10 (true) of a frame.</summary>
+		/// <summary>After Update (endOfFrame false) or after OnGUI, at the end of the frame (true).</summary>
 		internal static void Resume(bool endOfFrame)
 		{
 			foreach (Coroutine c in running.ToArray())

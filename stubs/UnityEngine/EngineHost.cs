@@ -86,7 +86,8 @@ namespace UnityEngine
 
 		public static void LoadFirstScene(string name) { Place(name); Application.loadedLevelName = name; }
 
-		/// <summary>One frame, in the order of the working contract.</summary>
+		/// <summary>One frame, in Unity's order: input, Start, FixedUpdate steps, Update, coroutines, scene loads,
+		/// rendering, OnGUI, end-of-frame coroutines, destroys.</summary>
 		public static void Step(float dt)
 		{
 			Time.frameDelta = dt * Time.timeScale;

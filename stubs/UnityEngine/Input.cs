@@ -39,7 +39,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 
-		/// <summary>Step 2: the host's input becomes current (touches and mouse position stay until changed).</summary>
+		/// <summary>At the start of a frame: the host's input becomes current (touches and mouse position stay until changed).</summary>
 		internal static void BeginFrame()
 		{
 			current = EngineHost.touches;
@@ -53,7 +53,7 @@ namespace UnityEngine
 			EngineHost.GuiClick = null;
 		}
 
-		/// <summary>Step 12: one-frame flags cleared.</summary>
+		/// <summary>At the end of a frame: one-frame flags cleared.</summary>
 		internal static void EndFrame()
 		{
 			mouseDown = mouseUp = false;
