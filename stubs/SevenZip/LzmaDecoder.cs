@@ -1,6 +1,6 @@
 // Stand-in for the LZMA SDK's decoder (SevenZip.Compression.LZMA.Decoder, with the project's CodeDelayed
 // addition) and SevenZip.CoderPropID: hands the decoding on to SharpCompress's LzmaStream.
-// The SDK interfaces (ICodeProgress, ISetDecoderProperties, ...) stay in src/SevenZip.
+// The SDK interfaces (ICodeProgress, ISetDecoderProperties, ...) stay in src/SevenZip/ICoder.cs.
 using System;
 using System.Collections;
 using System.IO;
