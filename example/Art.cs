@@ -92,7 +92,7 @@ public static class Art
     }
 
     /// <summary>"GhostAnimations": the game ghost. The big boos and successes are loaded by name through
-    /// AnimationReferenceObjects (GhostContainer.TestLoadAnim), so their arrays stay empty. Each animation has
+    /// AnimationReferenceObjects (GhostContainer.LoadAnimator), so their arrays stay empty. Each animation has
     /// its "_Light" match for a MatchingAnimatorLight child.</summary>
     static void RegisterGhost(string lowMem)
     {

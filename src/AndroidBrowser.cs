@@ -16,14 +16,11 @@ public class AndroidBrowser: Object
 		{
 			using( AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity") )
 			{
-				using( AndroidJavaClass jSleepMachines = new AndroidJavaClass("com.draletra.plugin.TelvelixBrowser") )
+				using( AndroidJavaClass jBrowser = new AndroidJavaClass("com.draletra.plugin.TelvelixBrowser") )
 				{
 					// The plugin's OpenURL receives the current activity first, then the URL, and
 					// this order must stay.
-					object[] methodParameters = new object[2];
-					methodParameters[0] = jo;
-					methodParameters[1] = url;
-					jSleepMachines.CallStatic("OpenURL", methodParameters);
+					jBrowser.CallStatic("OpenURL", jo, url);
 				}	
 			}
 		}		

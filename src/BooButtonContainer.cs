@@ -130,9 +130,9 @@ public class BooButtonContainer : Container
 		touchInputParser.OnPick = OnPress;
     }
 	
-	void UpdateVictim(GameObject gameObject)
+	void UpdateVictim(GameObject victim)
 	{
-		victimContainer = gameObject.GetComponent<VictimContainer>();
+		victimContainer = victim.GetComponent<VictimContainer>();
 		
 		if (victimContainer != null)
 		{

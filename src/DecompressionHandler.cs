@@ -59,7 +59,6 @@ public class DecompressionHandler : MonoBehaviour
 	private static void CheckDocumentsForVictims(string[] names)
 	{
 		int i;
-		bool allFound;
 		string fileName;
 
 		for(i = 0; i < names.Length; ++i)
@@ -69,7 +68,6 @@ public class DecompressionHandler : MonoBehaviour
 
 			if(!File.Exists(fileName))
 			{
-				allFound = false;
 				continue;
 			}
 

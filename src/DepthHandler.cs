@@ -8,7 +8,7 @@ public class DepthHandler : LightComponentBase {
     private bool depthForced;
     private CBArea areaTest;
     private bool origoBehindOther;
-    private DepthHandler origoBehindArea;
+    private DepthHandler origoBehindHandler;
     private bool transparent;
     private bool hiddenInFront;
     private bool groundedObject;
@@ -74,11 +74,11 @@ public class DepthHandler : LightComponentBase {
     /// </summary>
     private void SetupDepthHandler() {
         if (this.areaTest.TestType != CBArea.AreaTestType.Box) {
-            UnityEngine.Debug.LogError((object)("CBArea TestType must be Box for DepthHandler: " + this.myTransform.name));
+            UnityEngine.Debug.LogError("CBArea TestType must be Box for DepthHandler: " + this.myTransform.name);
         }
         if (screenTop == 0f && screenBottom == 0f) {
             if (UnityEngine.Camera.main == null) {
-                UnityEngine.Debug.LogError((object)"No main camera, unable to setup DepthHandler! Make sure main camera exists before calling this");
+                UnityEngine.Debug.LogError("No main camera, unable to setup DepthHandler! Make sure main camera exists before calling this");
             }
             if (Container.screenBounds == UnityEngine.Vector3.zero) {
                 Container.UpdateScreenBounds();
@@ -237,14 +237,14 @@ public class DepthHandler : LightComponentBase {
                     return false;
             }
         }
-        this.origoBehindArea = other;
+        this.origoBehindHandler = other;
         return other.areaTest.Contains(this.myTransform.position);
     }
     public DepthHandler GetOrigoBehindHandler() {
-        if (this.origoBehindArea == null) {
+        if (this.origoBehindHandler == null) {
             return null;
         }
-        return this.origoBehindArea;
+        return this.origoBehindHandler;
     }
     public bool IsOrigoBehindOther() {
         return this.origoBehindOther;

@@ -19,13 +19,12 @@ public class GetPositionOfObjectWithTag : LightComponentBase {
     private GameObject FindObject(string tagName) {
         GameObject[] objectsToFind = GameObject.FindGameObjectsWithTag(tagName);
         if (objectsToFind == null || objectsToFind.Length < 1) {
-            UnityEngine.Debug.LogError((object)("no objects found with tag " + tagName));
+            UnityEngine.Debug.LogError("no objects found with tag " + tagName);
             return null;
         }
         // Random.Range with int bounds excludes the maximum, so the index always stays inside the
         // array.
-        GameObject selectedObject = objectsToFind[UnityEngine.Random.Range(0, objectsToFind.Length)];
-        return selectedObject;
+        return objectsToFind[UnityEngine.Random.Range(0, objectsToFind.Length)];
     }
     public delegate void SendFloatDelegate(float floatValue);
 }

@@ -11,10 +11,9 @@ public class GetRandomObjectOfType : LightComponentBase {
     public T FindRandomObject<T>() where T : UnityEngine.Object {
         T[] objectsToFind = Object.FindObjectsOfType<T>();
         if (objectsToFind == null || objectsToFind.Length < 1) {
-            UnityEngine.Debug.LogError((object)("No objects of type " + typeof(T).ToString() + " found"));
+            UnityEngine.Debug.LogError("No objects of type " + typeof(T).ToString() + " found");
             return null;
         }
-        T selectedObject = objectsToFind[UnityEngine.Random.Range(0, objectsToFind.Length)];
-        return selectedObject;
+        return objectsToFind[UnityEngine.Random.Range(0, objectsToFind.Length)];
     }
 }

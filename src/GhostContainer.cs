@@ -677,22 +677,22 @@ public class GhostContainer : Container {
 		if(animationBusy || giggleAnimator.IsPlaying()) {
 			return;
 		}
-		float ret;
+		float animationDuration;
 		if(!RoomsHandler.isLowMemoryDevice && depthComponent.IsOrigoBehindOther() && timeSinceGiggle >= giggleAgainAfterTime) {
 			timeSinceGiggle = 0;
 			StopCoroutine("Giggle");
 			StartCoroutine("Giggle");
-			ret = flyAnimator.AnimateIfNotMoving(giggleAnimator);
+			animationDuration = flyAnimator.AnimateIfNotMoving(giggleAnimator);
 		} else {
-			ret = flyAnimator.AnimateIfNotMoving(idleAnimator);
+			animationDuration = flyAnimator.AnimateIfNotMoving(idleAnimator);
 		}
 		// A zero return means the fly animation had control, for example while the ghost was
 		// moving, so no follow-up is scheduled.
-		if(ret > 0) {
+		if(animationDuration > 0) {
 			PostAnimationDelegate = AnimateIdle;
 			activeAnimator = idleAnimator;
 			StopCoroutine("Animating");
-			StartCoroutine("Animating", ret);
+			StartCoroutine("Animating", animationDuration);
 		}
 	}
 	
@@ -829,7 +829,6 @@ public class GhostContainer : Container {
 	
 	private void OnChangeHorizontalDirection(MoveSmooth.HorizontalDirection newDirection) {
 		Vector3 particleTrans = plumFloatParticles[0].transform.localPosition;
-		Quaternion particleRot = plumFloatParticles[0].transform.localRotation;
 		if(newDirection == MoveSmooth.HorizontalDirection.RIGHT) {
 			particleTrans.x = -1;
 			plumFloatParticles[0].transform.localPosition = particleTrans;
@@ -1175,14 +1174,14 @@ public class GhostContainer : Container {
 	/// Uses the statically assigned assets when there are any. Otherwise it loads one of the named
 	/// resources at random, so each reload can pick a different animation.
 	/// </summary>
-	private AnimateQueued TestLoadAnim(MeshAnimationAsset[] loadTheseMAA, string[] loadTheseS){
-		if( loadTheseMAA == null || loadTheseMAA.Length == 0){//failed to load MAA statically, just choose a random string and load it dynamically
-			string loadThis = loadTheseS[Random.Range(0, loadTheseS.Length)];
+	private AnimateQueued LoadAnimator(MeshAnimationAsset[] animations, string[] referenceNames){
+		if( animations == null || animations.Length == 0){//failed to load MAA statically, just choose a random string and load it dynamically
+			string loadThis = referenceNames[Random.Range(0, referenceNames.Length)];
 			AnimationReferenceObject refObj = Resources.Load<AnimationReferenceObject>(loadThis);
 			return new AnimateQueued(refObj.animToLoad, myTransform);
 		}
 		else{
-			return new AnimateQueued(loadTheseMAA, myTransform);
+			return new AnimateQueued(animations, myTransform);
 		}
 	}
 	
@@ -1193,10 +1192,10 @@ public class GhostContainer : Container {
 	/// </summary>
 	private void PostSwitchedRoom() {
 		if(booBigAnimator == null){
-			booBigAnimator = TestLoadAnim(ghostAnimInstance.booBigAnimations, ghostAnimInstance.booBigAnimStrings);
+			booBigAnimator = LoadAnimator(ghostAnimInstance.booBigAnimations, ghostAnimInstance.booBigAnimStrings);
 		}
 		if(successAnimator == null){
-			successAnimator = TestLoadAnim(ghostAnimInstance.successAnimations, ghostAnimInstance.successAnimStrings);
+			successAnimator = LoadAnimator(ghostAnimInstance.successAnimations, ghostAnimInstance.successAnimStrings);
 		}
 		// Turn off depth collision in other rooms(bad coding for foods)
 		if(RoomsHandler.CurrentRoomName() == "StairsEast") {
@@ -1214,7 +1213,7 @@ public class GhostContainer : Container {
 		// input and clears the scared-victim list.
 		if(RoomsHandler.sessionEnding && RoomsHandler.IsNormalRoom()) {
 			Messenger.Broadcast("EndAllThings");
-			Transform sessionEnder = (Transform)Instantiate(sessionEndPrefab, new Vector3(-6, 0, -2.5f), Quaternion.identity);
+			Instantiate(sessionEndPrefab, new Vector3(-6, 0, -2.5f), Quaternion.identity);
 			LockInputs();
 			scaredVictims = new List<string>();
 			Messenger.Broadcast("GhostAsleep");

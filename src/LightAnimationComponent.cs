@@ -28,7 +28,7 @@ public abstract class LightAnimationComponent {
         // below runs.
         this.myMeshAnimator = this.myTransform.Find("Animator").GetComponentInChildren<MeshAnimator>();
         if (this.myMeshAnimator == null) {
-            UnityEngine.Debug.LogError((object)"MyMeshAnimator may not be null");
+            UnityEngine.Debug.LogError("MyMeshAnimator may not be null");
         }
     }
     /// <summary>
@@ -41,14 +41,14 @@ public abstract class LightAnimationComponent {
         if (matchingTransform != null) {
             this.matchingAnimatorLight = matchingTransform.GetComponentInChildren<MatchingMeshAnimator>();
             if (this.matchingAnimatorLight == null) {
-                UnityEngine.Debug.LogError((object)"matchinAnimatorTransform has no MatchingMeshAnimator");
+                UnityEngine.Debug.LogError("matchinAnimatorTransform has no MatchingMeshAnimator");
             }
         }
         matchingTransform = myTransform.Find("MatchingAnimatorFace");
         if (matchingTransform != null) {
             this.matchingAnimatorFace = matchingTransform.GetComponentInChildren<MatchingMeshAnimator>();
             if (this.matchingAnimatorFace == null) {
-                UnityEngine.Debug.LogError((object)"matchinAnimatorTransform has no MatchingMeshAnimator");
+                UnityEngine.Debug.LogError("matchinAnimatorTransform has no MatchingMeshAnimator");
             }
         }
     }

@@ -295,15 +295,15 @@ public class LureContainer : InteractiveObjectContainer
             }
             else
             {
-                foreach (TouchInputParser touchInputParser in components)
+                foreach (TouchInputParser parser in components)
                 {
-                    if (touchInputParser.TouchParseType == TouchInputParser.ParseType.Move)
+                    if (parser.TouchParseType == TouchInputParser.ParseType.Move)
                     {
-                        this.touchInputParser = touchInputParser;
+                        this.touchInputParser = parser;
                     }
-                    else if (touchInputParser.TouchParseType == TouchInputParser.ParseType.Release)
+                    else if (parser.TouchParseType == TouchInputParser.ParseType.Release)
                     {
-                        this.alternativeTouchInputParser = touchInputParser;
+                        this.alternativeTouchInputParser = parser;
                     }
                 }
             }
@@ -633,10 +633,10 @@ public class LureContainer : InteractiveObjectContainer
             }
             else if (this.interaction == LureContainer.Interaction.BUCKET)
             {
-                GameObject gameObject = GameObject.FindGameObjectWithTag("Victim");
+                GameObject victim = GameObject.FindGameObjectWithTag("Victim");
                 // A victim inside the splash area gets splashed at once. Otherwise it only gets
                 // nervous after the delay.
-                if (gameObject != null && this.bucketSplashArea.Overlaps(Container.GetCBAreaForTransform("ScareArea", gameObject.transform)))
+                if (victim != null && this.bucketSplashArea.Overlaps(Container.GetCBAreaForTransform("ScareArea", victim.transform)))
                 {
                     Messenger.Broadcast("SplashVictim");
                 }

@@ -14,8 +14,8 @@ public class MatchingMeshAnimator : MonoBehaviour
     public MeshAnimator myMeshanimator;
 
     private Material myMat;
-    private float intensityFloat;
-    private int intensityInt;
+    private float baseIntensity;
+    private int intensityId;
 
     private void Awake()
     {
@@ -27,8 +27,8 @@ public class MatchingMeshAnimator : MonoBehaviour
 
             if(myMat != null)
             {
-                intensityInt = Shader.PropertyToID("_Intensity");
-                intensityFloat = myMat.GetFloat(intensityInt);
+                intensityId = Shader.PropertyToID("_Intensity");
+                baseIntensity = myMat.GetFloat(intensityId);
             }
         }
     }
@@ -137,7 +137,7 @@ public class MatchingMeshAnimator : MonoBehaviour
     {
         // Scales from the cached base value, so repeated calls don't compound: 0.5 always gives
         // half the original intensity.
-        myMat.SetFloat(intensityInt, intensityFloat*mult);
+        myMat.SetFloat(intensityId, baseIntensity*mult);
     }
 
     public void SetSpeedMultiplier(float speedMultiplier)

@@ -74,7 +74,7 @@ public class MenuMusicContainer : Container
         while (currentLerpValue < 1f)
         {
             float elapsedTime = Time.time - startTime;
-            currentLerpValue = (float)Cubic.EaseOut((double)elapsedTime, 0.0, 1.0, (double)fadeTime);
+            currentLerpValue = (float)Cubic.EaseOut(elapsedTime, 0.0, 1.0, fadeTime);
             currentLerpValue = Mathf.Min(1f, currentLerpValue);
             base.audio.volume = Mathf.Lerp(startVolume, fadeToValue, currentLerpValue);
             yield return null;

@@ -85,7 +85,7 @@ public class RunOutOfDoorAnimatorContainer : Container
 
     public AnimateQueued CreateAnimateQueued(string animationString)
     {
-        GetAnimationFromAssetBundle(animationString);
+        GetAnimationFromResources(animationString);
         return new AnimateQueued(_loadedAnimList, _loadedAnimList_Light, null, myTransform, false);
     }
 
@@ -93,7 +93,7 @@ public class RunOutOfDoorAnimatorContainer : Container
     /// Both lists are nulled so GetAnimation builds fresh lists; a missing asset leaves its list
     /// null rather than empty.
     /// </summary>
-    private void GetAnimationFromAssetBundle(string loadAssetString)
+    private void GetAnimationFromResources(string loadAssetString)
     {
         _loadedAnimList = null;
         _loadedAnimList_Light = null;
@@ -105,15 +105,15 @@ public class RunOutOfDoorAnimatorContainer : Container
     {
         // On low memory devices "_LowMem" is appended, so e.g. "woman_run" loads
         // "woman_run_LowMem".
-        var t = (MeshAnimationAsset)Resources.Load<MeshAnimationAsset>(loadAssetString + GetLowMemExtension());
+        var afterLoadAnim = Resources.Load<MeshAnimationAsset>(loadAssetString + GetLowMemExtension());
 
-        if (t != null)
+        if (afterLoadAnim != null)
         {
             if (animations == null)
             {
                 animations = new List<MeshAnimationAsset>();
             }
-            animations.Add(t);
+            animations.Add(afterLoadAnim);
             return true;
         }
         return false;

@@ -143,9 +143,9 @@ public class SpiderContainer : Container
 
     void SetRenderersEnabled(bool enabled)
     {
-        foreach (var VARIABLE in GetComponentsInChildren<Renderer>())
+        foreach (var childRenderer in GetComponentsInChildren<Renderer>())
         {
-            VARIABLE.enabled = enabled;
+            childRenderer.enabled = enabled;
         }
 
     }

@@ -37,7 +37,7 @@ public class StartButtonContainer : ButtonContainer
     /// </summary>
     private void Awake()
     {
-        PreAnimationDelegate = test;
+        PreAnimationDelegate = PreAnim;
 
         if (VictimMetaData.vmdInstance == null)
         {
@@ -56,7 +56,7 @@ public class StartButtonContainer : ButtonContainer
     /// The press goes ahead only when the parental lock is hidden and at least one victim is
     /// available to load.
     /// </summary>
-    bool test()
+    bool PreAnim()
     {
         if (ParentalLock.visible)
         {

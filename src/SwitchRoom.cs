@@ -39,9 +39,9 @@ public class SwitchRoom : LightComponentBase
 			// Adjacent-room mode hides the room instead of destroying it.
 			myRoom.gameObject.SetActive(false);
 		}
-		foreach (Transform T in transforms)
+		foreach (Transform tran in transforms)
 		{
-			GhostContainer ghost = T.GetComponent<GhostContainer>();
+			GhostContainer ghost = tran.GetComponent<GhostContainer>();
 			if (ghost != null)
 			{
 				ghost.UpdateDoorName(goToThisTransformName);
@@ -64,12 +64,12 @@ public class SwitchRoom : LightComponentBase
 	static void ClearVictims()
 	{
 		VictimContainer[] victims = GameObject.FindObjectsOfType<VictimContainer>();
-		foreach (VictimContainer worker in victims)
+		foreach (VictimContainer victim in victims)
 		{
 			// Victims already running out of the room are kept.
-			if (!worker.IsRunningOutFromRoom())
+			if (!victim.IsRunningOutFromRoom())
 			{
-				GameObject.Destroy(worker.gameObject);
+				GameObject.Destroy(victim.gameObject);
 			}
 		}
 	}

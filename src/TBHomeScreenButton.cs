@@ -230,19 +230,18 @@ public class TBHomeScreenButton : MonoBehaviour {
 	}
 	
 	private string GetBundleIdFromApplicationDataPath() {
-		string str1 = Application.persistentDataPath;
+		string dataPath = Application.persistentDataPath;
 		// For example, "/data/data/com.foo.bar/files" yields "com.foo.bar". It returns null if
 		// there is no "/com." segment or no slash after it.
-		int i = str1.IndexOf ("/com.");
-		if( i <= -1 ) {
+		int start = dataPath.IndexOf ("/com.");
+		if( start <= -1 ) {
 			return null;
 		}
-		int j = str1.IndexOf("/", i + 1);
-		if( j <= -1 ) {
+		int end = dataPath.IndexOf("/", start + 1);
+		if( end <= -1 ) {
 			return null;
 		}
-		string str2 = str1.Substring(i + 1, j - i - 1);
-		return str2;
+		return dataPath.Substring(start + 1, end - start - 1);
 	}
 	
 	private bool WeHaveInternetAccess() {

@@ -128,8 +128,7 @@ public class VictimContainer : Container {
         _loadedAnimList_Face = null;
         _loadedAnimList_FaceNervous = null;
 
-        ResourceRequest request = null;
-        request = Resources.LoadAsync(loadAssetString + GetLowMemExtension(), typeof(MeshAnimationAsset));
+        ResourceRequest request = Resources.LoadAsync(loadAssetString + GetLowMemExtension(), typeof(MeshAnimationAsset));
         yield return request;
         bool animWasLoaded = FillList(request.asset, ref _loadedAnimList);
         if (animWasLoaded) {
@@ -769,13 +768,13 @@ public class VictimContainer : Container {
     /// <summary>
     /// Returns null when the main list is missing. Light and Face lists may be null.
     /// </summary>
-    AnimateQueued MakeAnimateQueued(string strValue, bool loop) {
+    AnimateQueued MakeAnimateQueued(string animName, bool loop) {
         List<MeshAnimationAsset> anims = null;
         List<MeshAnimationAsset> anims_Light = null;
         List<MeshAnimationAsset> anims_Face = null;
-        loadedAnimsDict.TryGetValue(strValue, out anims);
-        loadedAnimsDict_Light.TryGetValue(strValue, out anims_Light);
-        loadedAnimsDict_Face.TryGetValue(strValue, out anims_Face);
+        loadedAnimsDict.TryGetValue(animName, out anims);
+        loadedAnimsDict_Light.TryGetValue(animName, out anims_Light);
+        loadedAnimsDict_Face.TryGetValue(animName, out anims_Face);
         if (anims != null) {
             return new AnimateQueued(anims, anims_Light, anims_Face, myTransform, loop);
         }
@@ -787,24 +786,24 @@ public class VictimContainer : Container {
     /// list grows and the new animator plays the injected animation's variants first. The looping
     /// flag is kept from injectTo.
     /// </summary>
-    AnimateQueued InjectToAnimateQueued(AnimateQueued injectTo, string strValue) {
+    AnimateQueued InjectToAnimateQueued(AnimateQueued injectTo, string animName) {
         List<MeshAnimationAsset> anims = null;
         List<MeshAnimationAsset> anims_Light = null;
         List<MeshAnimationAsset> anims_Face = null;
-        loadedAnimsDict.TryGetValue(strValue, out anims);
-        loadedAnimsDict_Light.TryGetValue(strValue, out anims_Light);
-        loadedAnimsDict_Face.TryGetValue(strValue, out anims_Face);
+        loadedAnimsDict.TryGetValue(animName, out anims);
+        loadedAnimsDict_Light.TryGetValue(animName, out anims_Light);
+        loadedAnimsDict_Face.TryGetValue(animName, out anims_Face);
         if (anims != null) {
-            List<MeshAnimationAsset> animPrefix = null;
-            List<MeshAnimationAsset> animPrefix_Light = null;
-            List<MeshAnimationAsset> animPrefix_Face = null;
-            injectTo.GetAnims(out animPrefix, out animPrefix_Light, out animPrefix_Face);
-            anims.AddRange(animPrefix);
-            if (anims_Light != null && animPrefix_Light != null) {
-                anims_Light.AddRange(animPrefix_Light);
+            List<MeshAnimationAsset> existingAnims = null;
+            List<MeshAnimationAsset> existingAnims_Light = null;
+            List<MeshAnimationAsset> existingAnims_Face = null;
+            injectTo.GetAnims(out existingAnims, out existingAnims_Light, out existingAnims_Face);
+            anims.AddRange(existingAnims);
+            if (anims_Light != null && existingAnims_Light != null) {
+                anims_Light.AddRange(existingAnims_Light);
             }
-            if (anims_Face != null && animPrefix_Face != null) {
-                anims_Face.AddRange(animPrefix_Face);
+            if (anims_Face != null && existingAnims_Face != null) {
+                anims_Face.AddRange(existingAnims_Face);
             }
             bool loop = injectTo.isLooping();
             return new AnimateQueued(anims, anims_Light, anims_Face, myTransform, loop);
@@ -839,7 +838,7 @@ public class VictimContainer : Container {
     /// New arrays are allocated on every call, so animators built from earlier arrays keep their
     /// own arrays.
     /// </summary>
-    bool MakeDirAnimation(string AWAY, string TOWARDS, string RIGHT, string LEFT, RequireLoadAnims RequireLoadDirections = 0) {
+    bool MakeDirAnimation(string AWAY, string TOWARDS, string RIGHT, string LEFT, RequireLoadAnims RequireLoadDirections = RequireLoadAnims.SINGLE) {
         dirAnimations = new MeshAnimationAsset[4];
         dirAnimations_Light = new MeshAnimationAsset[4];
         dirAnimations_Face = new MeshAnimationAsset[4];
@@ -1017,7 +1016,7 @@ public class VictimContainer : Container {
     private string fromRoomName;
     private string spawnRoomName;
     private bool leftRoomFirst;
-    private PathPoint[] lePath;
+    private PathPoint[] corridorPath;
     #endregion
     #region ForStoppingProto
     private bool stoppedByZoom = false;
@@ -1423,7 +1422,7 @@ public class VictimContainer : Container {
     void StartRunningInCorridor() {
         DoorContainer door = GetValidVictimDoor(fromRoomName);
         goingToRoomName = door.levelToLoad;
-        lePath = pathFinder.GetPathAndSetDistance(fromRoomName, goingToRoomName);
+        corridorPath = pathFinder.GetPathAndSetDistance(fromRoomName, goingToRoomName);
         float offset = -1.5f;
         if (leftRoomFirst) {
             offset = 1f;
@@ -1433,7 +1432,7 @@ public class VictimContainer : Container {
         run.StopMoving();
 
         fromRoomName = RoomsHandler.CurrentRoomName();
-        StartCoroutine(run.DoPathMove(offset, lePath, 1));
+        StartCoroutine(run.DoPathMove(offset, corridorPath, 1));
     }
 
     /// <summary>
@@ -1891,26 +1890,26 @@ public class VictimContainer : Container {
         }
     }
 
-    VictimState testState;
+    VictimState previousState;
 
     /// <summary>
     /// Leaving SLEEPING releases the forced depth set in DoSleepingIdle.
     /// </summary>
     void Update() {
-        if (testState == VictimState.SLEEPING && state != VictimState.SLEEPING) {
+        if (previousState == VictimState.SLEEPING && state != VictimState.SLEEPING) {
             depthComponent.StopForcingDepth();
             depthComponent.InitDepth();
         }
         if ((Vector2)instructionAnimatorTransform.position != touchInputParser.GetTouchArea().GetCenter()) {
-            Vector3 v = (Vector2)touchInputParser.GetTouchArea().GetCenter();
+            Vector3 v = touchInputParser.GetTouchArea().GetCenter();
             v.z = myTransform.position.z - 0.1f;
             instructionAnimatorTransform.position = v;
         }
         // TestPlanesAABB is true when the renderer is inside the view, so the walk-in ends once
         // the victim becomes visible.
         if (state == VictimState.WALKING_IN) {
-            bool outsideView = GeometryUtility.TestPlanesAABB(testOutsideViewPlanes, outsideViewRenderer.bounds);
-            if (outsideView) {
+            bool insideView = GeometryUtility.TestPlanesAABB(testOutsideViewPlanes, outsideViewRenderer.bounds);
+            if (insideView) {
                 state = VictimState.DEFAULT;
             }
         } else if (state == VictimState.SUPER_SCARED && !pathFinder.HasPoints(RoomsHandler.GetCurrentRoom()) && !GeometryUtility.TestPlanesAABB(testOutsideViewPlanes, outsideViewRenderer.bounds)) {
@@ -1925,12 +1924,12 @@ public class VictimContainer : Container {
                 if (distanceToGhost > 2) {
                     SpeedMultiply(1);
                 } else {
-                    float multiply = (2 - Mathf.Abs((float)distanceToGhost) / 2) * 1.3f;
+                    float multiply = (2 - Mathf.Abs(distanceToGhost) / 2) * 1.3f;
                     SpeedMultiply(multiply);
                 }
             }
         }
-        testState = state;
+        previousState = state;
     }
 
     private void SpeedMultiply(float multiply) {
@@ -2126,17 +2125,17 @@ public class VictimContainer : Container {
         ShiftLightDepth(false);
         Messenger.Broadcast("AdvancedInteractStart");
         touchInputParser.SetTouchArea(sitNormalArea);
-        Vector3 rockOffset = myTransform.position;
-        rockOffset.y += rockingHorseOffset;
-        myTransform.position = rockOffset;
+        Vector3 rockPosition = myTransform.position;
+        rockPosition.y += rockingHorseOffset;
+        myTransform.position = rockPosition;
         StartCoroutine(LoadAnimationsQueueMethod("RockingHorse", () => StartAnimationCoroutine(rockingHorseAnimator)));
         return true;
     }
 
     void AfterAdvancedInteract() {
-        Vector3 rockOffset = myTransform.position;
-        rockOffset.y -= rockingHorseOffset;
-        myTransform.position = rockOffset;
+        Vector3 rockPosition = myTransform.position;
+        rockPosition.y -= rockingHorseOffset;
+        myTransform.position = rockPosition;
         Messenger.Broadcast("AdvancedInteractFinished");
         touchInputParser.SetTouchArea(standArea);
         CheckResourceLoadingFinishedThenLure();

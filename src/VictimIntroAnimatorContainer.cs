@@ -105,8 +105,8 @@ public class VictimIntroAnimatorContainer : Container
 			{
 				// Without a run-left animation there is nothing to play, so the first child
 				// renderer is hidden instead.
-				Renderer ghostRenderer = GetComponentInChildren<Renderer>();
-				ghostRenderer.enabled = false;
+				Renderer victimRenderer = GetComponentInChildren<Renderer>();
+				victimRenderer.enabled = false;
 			}
 		}
 	}

@@ -82,7 +82,7 @@ public class VirtualTouch : MonoBehaviour {
 		/// copy each frame.
 		/// </summary>
 		public static implicit operator VTouch(Touch value){
-			return new VTouch((Touch)value);
+			return new VTouch(value);
 		}
 	}
     

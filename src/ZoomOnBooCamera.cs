@@ -106,11 +106,11 @@ public class ZoomOnBooCamera : Container
 		RemoveListener<Transform, float>("PostSpotPosition", ResetDelayed);
 	}
 
-	void OnGreetZoom(Transform position, float ignore)
+	void OnGreetZoom(Transform spot, float ignore)
 	{
 		VirtualTouch.inputBusy = true;
 		// Midpoint of the scare area and the spot. For example, (2,0) and (4,2) give (3,1).
-		Vector3 newPos = GetVictimCenter() / 2 + position.position / 2;
+		Vector3 newPos = GetVictimCenter() / 2 + spot.position / 2;
 		newPos.z = defaultPosition.z;
 		SetValues(0, 0, greetZoom, 0, greetZoomInTime, 0, 0);
 		Zoom(newPos, greetZoom, false);
@@ -310,8 +310,7 @@ public class ZoomOnBooCamera : Container
 	{
 		GameObject victim = GameObject.FindWithTag("Victim");
 		CBArea scareArea = GetCBAreaForTransform("ScareArea", victim.transform);
-		Vector3 triggerCenter = scareArea.GetCenter();
-		return triggerCenter;
+		return scareArea.GetCenter();
 	}
 
 	float GetCameraWidth()

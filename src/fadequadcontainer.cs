@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class FadeQuadContainer : Container
 {
-    LerpMaterialColor fadeToBlack;
+    LerpMaterialColor quadFade;
     DisableRenderers hideQuad;
     EnableRenderers showQuad;
 
@@ -18,7 +18,7 @@ public class FadeQuadContainer : Container
     void OnEnable()
     {
         myTransform = GetComponent<Transform>();
-        fadeToBlack = new LerpMaterialColor(myTransform, false, black, clear, null);
+        quadFade = new LerpMaterialColor(myTransform, false, black, clear, null);
         hideQuad = new DisableRenderers(myTransform);
         showQuad = new EnableRenderers();
 
@@ -64,7 +64,7 @@ public class FadeQuadContainer : Container
 
     void StartFadeCoroutine(float lerpTime, bool backwards)
     {
-        StartCoroutine(fadeToBlack.DoTheFading(lerpTime, backwards));
+        StartCoroutine(quadFade.DoTheFading(lerpTime, backwards));
 
         // Only the timer is restarted by name; the previous color fade coroutine keeps running
         // alongside the new one.

@@ -22,13 +22,13 @@ namespace IxneTro
 		/// </summary>
 		public static string GetPathInHierarchy (this Component component)
 		{
-			string text = null;
+			string path = null;
 			for (Transform parent = component.GetComponent<Transform>(); null != parent; parent = parent.parent)
-				if (null == text)
-					text = parent.name;
+				if (null == path)
+					path = parent.name;
 				else
-					text = string.Format("{0}/{1}", parent.name, text);
-			return text;
+					path = string.Format("{0}/{1}", parent.name, path);
+			return path;
 		}
 	}
 }
