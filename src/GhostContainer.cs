@@ -442,7 +442,7 @@ public class GhostContainer : Container {
 				targetTrans = objTran;
 			}	
 		}
-		Vector2 targetPos = (Vector2)targetTrans.position;
+		Vector2 targetPos = targetTrans.position;
 		
 		targetPos = ClampPositionInScreen(targetPos);
 		
@@ -552,7 +552,7 @@ public class GhostContainer : Container {
 		touchInputParser.overrideOtherTouches = false;
 		// Snaps exactly onto the hotspot in case the glide has not finished.
 		myTransform.position = hotSpotTransform.position;
-		Messenger.Broadcast<Vector2>("ReachedHotSpot", (Vector2)myTransform.position);
+		Messenger.Broadcast<Vector2>("ReachedHotSpot", myTransform.position);
 		listenReady = true;
 	}
 	
@@ -649,7 +649,7 @@ public class GhostContainer : Container {
 			Vector2 dest = new Vector2();
 			float leastDistance = float.MaxValue;
 			foreach(Vector2 nextPos in corners) {
-				float distance = Vector2.Distance((Vector2)myTransform.position, nextPos);
+				float distance = Vector2.Distance(myTransform.position, nextPos);
 				if(distance < leastDistance) {
 					leastDistance = distance;
 					dest = nextPos;

@@ -127,7 +127,7 @@ namespace IxneTro
 				return null;
 			Vector2[] points = new Vector2[m_PolyColliderPointInts[index].array.Length];
 			for(int i = 0; i < points.Length; i++)
-				points[i] = (Vector2)m_PolyColliderPointInts[index].array[i];
+				points[i] = m_PolyColliderPointInts[index].array[i];
 			return points;
 		}
 
