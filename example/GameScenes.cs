@@ -7,8 +7,8 @@
 //   HallwayNorth.Left* -> LivingRoom.Right   LivingRoom.Right* -> HallwayNorth.Left
 //   HallwayNorth.Right* -> Kitchen.Left      Kitchen.Left* -> HallwayNorth.Right
 //   HallwayNorth.Down -> StairsWest.Up       StairsWest.Up -> HallwayNorth.Down
-//   LivingRoom.Left -> Nursery.Right         Nursery.Right* -> LivingRoom.Left
-//   Nursery.Left -> BedRoom.Right            BedRoom.Right* -> Nursery.Left
+//   LivingRoom.Left* -> Nursery.Right        Nursery.Right* -> LivingRoom.Left
+//   Nursery.Left* -> BedRoom.Right           BedRoom.Right* -> Nursery.Left
 //   Kitchen.Right -> Closet.Right            Closet.Right -> Kitchen.Right
 // The game camera shows x -2.67..2.67, y -2..2 (orthographic size 2 at 1024 x 768): a world point (x, y)
 // is at screen pixel (512 + 192 x, 384 + 192 y).
@@ -451,7 +451,7 @@ public static class GameScenes
     // room holds the objects whose interactions those animations play.
 
     /// <summary>
-    /// Door right to the hallway (the victims' door), left to the Nursery. Floor: lamp (low switch), sofa,
+    /// Doors right to the hallway and left to the Nursery (both victims' doors). Floor: lamp (low switch), sofa,
     /// table in front; wall: portrait and vase (make nervous), curtains (swipe) with lightning behind, the clock to
     /// hide in; bowls of plums and soda; a plant in front that hides on a scare.
     /// </summary>
@@ -460,7 +460,7 @@ public static class GameScenes
         Spawner(room, -0.5f);
         BooPositions(room, new Vector2(-1.5f, 0.6f), new Vector2(0f, 0.7f), new Vector2(1.5f, 0.6f));
         SideDoor(room, "LivingRoom.Right", 2.35f, "HallwayNorth", "HallwayNorth.Left", victimDoor: true);
-        SideDoor(room, "LivingRoom.Left", -2.35f, "Nursery", "Nursery.Right", victimDoor: false);
+        SideDoor(room, "LivingRoom.Left", -2.35f, "Nursery", "Nursery.Right", victimDoor: true);
 
         LureContainer lamp = Lure(room, "Lamp", new Vector3(-1.65f, Floor, 0), LureContainer.Interaction.LOW,
             new Vector2(-0.25f, 0.3f), new Vector2(0.5f, 1f), -1.35f);
@@ -511,7 +511,7 @@ public static class GameScenes
     }
 
     /// <summary>
-    /// Door right to the LivingRoom (the victims' door), left to the BedRoom. Lamp (light switch), rocking
+    /// Doors right to the LivingRoom and left to the BedRoom (both victims' doors). Lamp (light switch), rocking
     /// horse, radio on a shelf (dance), a bucket above the horse that splashes a victim under it.
     /// </summary>
     static void PlaceNursery(Transform room)
@@ -519,7 +519,7 @@ public static class GameScenes
         Spawner(room, -0.2f);
         BooPositions(room, new Vector2(-1.2f, 0.6f), new Vector2(1.2f, 0.6f));
         SideDoor(room, "Nursery.Right", 2.35f, "LivingRoom", "LivingRoom.Left", victimDoor: true);
-        SideDoor(room, "Nursery.Left", -2.35f, "BedRoom", "BedRoom.Right", victimDoor: false);
+        SideDoor(room, "Nursery.Left", -2.35f, "BedRoom", "BedRoom.Right", victimDoor: true);
 
         LureContainer lamp = Lure(room, "NurseryLamp", new Vector3(-1.65f, Floor, 0), LureContainer.Interaction.SIMPLE_LURE,
             new Vector2(-0.25f, 0.3f), new Vector2(0.5f, 1f), -1.35f);

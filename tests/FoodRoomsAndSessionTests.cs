@@ -86,6 +86,7 @@ public class FoodRoomsAndSessionTests
             Player.Wait(10);
             Player.Drag(666, 576, 493, 518, 1);          // hide in the clock
             Player.Wait(0.5f);
+            UnityEngine.Random.seed = 1;                 // she picks LivingRoom.Right of the room's two victim doors
             Player.Tap(936, 88);                         // big boo: the victim flees right
             Player.Wait(3.2f);
             Player.Drag(512, 518, 963, 307, 0.5f);       // follow it through the door
@@ -311,6 +312,7 @@ public class FoodRoomsAndSessionTests
         {
             DragGhost(At(hideIn).x, At(hideIn).y);                   // hide, then a big boo: she flees to her door
             Player.Wait(0.5f);
+            UnityEngine.Random.seed = 1;                             // in the LivingRoom she picks its right door
             Player.Tap(936, 88);
             Player.Wait(4);
             DragGhost(At(door).x, 0);                                // followed into the hallway, she runs its path ...
