@@ -114,6 +114,21 @@ public class FoodRoomsAndSessionTests
 
         route = FollowIntoTheHallway(256);               // a low-memory device loads no breathing: the victim runs on
         Assert.Equal(At("PathPointRight").x, route[route.Count - 1].x, 2);
+
+        World.EnterGame("LivingRoom");                   // followed from the Nursery straight into the LivingRoom
+        for (int i = 0; i < 3; i++) Player.Click(50, 38); // the force-victim button: woman, teenager, twins
+        Player.Drag(666, 576, 61, 307, 0.5f);            // into the Nursery
+        Player.Wait(12);
+        Player.Tap(358, 192);                            // the rocking horse, then the bucket over it
+        Player.Wait(12);
+        UnityEngine.Random.seed = 1;                     // she picks Nursery.Right of the room's two victim doors
+        Player.Tap(397, 653);
+        Player.Wait(3.2f);
+        Player.Drag(810, 497, 963, 307, 0.1f);           // after her at once, before she is out of view
+        Player.Wait(1.5f);
+        World.InOrder("Level \"Nursery\" placed", "Level \"LivingRoom\" placed", "Message \"Switched Room\"", "Message \"FadeToClear\" (1)");
+        Assert.True(At("Victim(Clone)").x < At("LivingRoom.Left").x);                  // in beyond the left door ...
+        Assert.EndsWith("_WalkingRight", World.Playing(GameObject.Find("Victim(Clone)").transform));  // ... to the spawner
     }
 
     // ------------------------------------------------------------------------------------------ spider, snake and lightning
