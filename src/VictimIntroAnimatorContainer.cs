@@ -232,7 +232,6 @@ public class VictimIntroAnimatorContainer : Container
 		}
 		
 		// The run-right leg starts only once this leg has finished or been skipped.
-		hasAnimatedOldmanLeft =  true;
 		if (!hasPressedPlay)
 			StartCoroutine(OldManRunRightBig());
 	}
